@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UI.Controllers.GameScreen;
 using TelleTor.GameServer.Models;
 using TelleTor.GameServer;
 

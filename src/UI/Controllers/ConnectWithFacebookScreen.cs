@@ -44,6 +44,7 @@ namespace UI.Controllers {
 		
 		public void GoBack()
 		{
+			UIController.instance.BackToMain();
 		}
  
 		public void GotoFindOpponentScreen()

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Affiliate.Models;
 using TelleTor.GameServer;
 using TelleTor.GameServer.Models;
-using Ninja;
 using UI.ElementControllers;
 using UnityEngine;
 using System.Linq;
-using UnityEngine.SocialPlatforms;
 
 namespace UI.Controllers {
     /// <summary>
@@ -352,8 +349,8 @@ namespace UI.Controllers {
 
                 // The screen goes blank first, so this same screen can be reopened and rebuilt for
                 // the new challenge.
-                UIController.instance.GotoBlankScreen(instant: false, activityLoader: false, delay: () => {
-                    UIController.instance.GotoGameInfoScreen(instant: false, instantInit: false, loadActivity: false);
+                UIController.instance.GotoBlankScreen(testMode: false, now: false, didShow: () => {
+                    UIController.instance.GotoGameInfoScreen(showPreviousChallenge: false, testMode: false, now: false);
 
                 });
 
@@ -370,8 +367,8 @@ namespace UI.Controllers {
         }
 
         void NextGame() {
-            UIController.instance.GotoBlankScreen(instant: false, activityLoader: false, delay: () => {
-                UIController.instance.GotoGameInfoScreen(instant: false, instantInit: false, loadActivity: false);
+            UIController.instance.GotoBlankScreen(testMode: false, now: false, didShow: () => {
+                UIController.instance.GotoGameInfoScreen(showPreviousChallenge: false, testMode: false, now: false);
             });
         }
 
@@ -409,9 +406,9 @@ namespace UI.Controllers {
                 // The delete uses the id of curChallenge, not challengeDisplayed. Success and
                 // failure both return to the main screen.
                 GameServerAPI.DoChallengeDelete(curChallenge.ChallengeId, () => {
-                    UIController.instance.GotoMain(goBackToPreviousScreen: true);
+                    UIController.instance.GotoMain(wipeMatchListAndForceUpdate: true);
                 }, (Error e) => {
-                    UIController.instance.GotoMain(goBackToPreviousScreen: true);
+                    UIController.instance.GotoMain(wipeMatchListAndForceUpdate: true);
                 });
             }, () => {
             });

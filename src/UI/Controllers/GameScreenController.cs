@@ -508,7 +508,7 @@ namespace UI.Controllers {
         void RoundDoneOnMySide() {
             Debug.Log("RoundDoneOnMySide");
 
-            UIController.instance.GotoGameInfoScreen(instant: false, instantInit: false, loadActivity: true);
+            UIController.instance.GotoGameInfoScreen(showPreviousChallenge: false, testMode: false, now: false);
 
 
         }

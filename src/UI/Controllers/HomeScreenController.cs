@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using TelleTor.GameServer.Models;
 using UI.ElementControllers;
-using UI.Templates;
 
 namespace UI.Controllers
 {
@@ -379,7 +378,7 @@ namespace UI.Controllers
         public void OnChallengeClicked( Challenge ch)
         {
             bool cheated = ChallengeSystem.IWasCheatedForResultsInPreviousChallenge(ch);
-            UIController.instance.GotoGameInfoScreen(cheated);
+            UIController.instance.GotoGameInfoScreen(cheated, false, false);
 
         }
 

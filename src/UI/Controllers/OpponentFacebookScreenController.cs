@@ -302,7 +302,7 @@ namespace UI.Controllers
 			DoStartNewGame(receiverUserName,
 				() => { //success
 					opc.working = false;
-					UIController.instance.GotoGameInfoScreen();
+					UIController.instance.GotoGameInfoScreen(false, false, false);
 				}, 
 				(Error e) => { //error
 					opc.working = false;

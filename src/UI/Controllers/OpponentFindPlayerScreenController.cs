@@ -132,7 +132,7 @@ namespace UI.Controllers
 			// Games are started by user name, not by display name.
 			DoStartNewGame(foundUser.UserName,
 				() => { //success
-					UIController.instance.GotoGameInfoScreen();
+					UIController.instance.GotoGameInfoScreen(false, false, false);
 					Working.instance.SetWorking(false);
 					loadingDialogIndicator2.Stop();
 					working = false;

@@ -39,9 +39,8 @@ namespace UI.Controllers
 		}
 
 		void Retry() {
-			// Only resets the visuals; a new request is made only when the screen is activated
-			// again.
 			SetSearch();
+			FindRandomUser();
 		}
 
 		//when we are active after sliding animations
@@ -88,13 +87,12 @@ namespace UI.Controllers
 				(Error e) => { //error
 					Debug.LogError("Error: " + e.message);
 
-					// Error path: the start button is not made visible again here, so the retry
-					// label and handler take effect only if it is still shown.
 					Vector3 startPos = lblStatusText.transform.localPosition;
 					lblStatusText.gameObject.SetActive(true);
 					lblLoadingText.gameObject.SetActive(false);
 
 					lblStatusText.text = Texts.FindRandom_ErrorNoUser;
+					btnStartGame.gameObject.SetActive(true);
 					btnStartGame.buttonLabel.text = "Retry";
 					btnStartGame.GetComponent<NGUIButtonEventRouter>().onClickedDelegate = Retry;
 
@@ -120,7 +118,7 @@ namespace UI.Controllers
 			WorkerAction.WaitForSeconds(0.25f, () => {
 				DoStartNewGame(selectedUser.UserName,
 					() => { //success
-						UIController.instance.GotoGameInfoScreen();
+						UIController.instance.GotoGameInfoScreen(false, false, false);
 						btnStartGame.collider.enabled = true;
 						btnStartGame.GetComponent<UISprite>().alpha = 1.0f;
 						working = false;

@@ -208,7 +208,7 @@ namespace UI.Controllers
 			// errors are only logged.
 			DoStartNewGame(friend.id,
 				() => { //success
-					UIController.instance.GotoGameInfoScreen();
+					UIController.instance.GotoGameInfoScreen(false, false, false);
 				}, 
 				(Error e) => { //error
 					Debug.LogError("Could not start the game vs that opponent: " + e.message);

@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using TelleTor.GameServer;
 using TelleTor.GameServer.Models;
 using System.Linq;
-using TelleTor.GameServer.Controllers;
 using UI.ElementControllers;
 using SimpleJSON;
-using UI.Controllers.GameScreen;
 using System;
 
 namespace UI.Controllers
@@ -479,15 +477,13 @@ public class UIController : MonoBehaviour
         
         NavigationBar.instance.OnViewChanged(currentController.navigationBarEnabled, currentController.navigationBarHasHomeButton, currentController.navigationBarHasSettingsButton, true, true, false, string.Empty, currentController.GetLeftButtonDelegate(), currentController.GetRightButtonDelegate(), false, string.Empty, string.Empty);
         
-        // This is the reverse of the other screens: now == true animates and now == false switches
-        // at once.
         if (now)
         {
-            MakeTransition(previousController, currentController);
+            MakeTransitionNow(previousController, currentController);
         }
         else
         {
-            MakeTransitionNow(previousController, currentController);
+            MakeTransition(previousController, currentController);
         }
     }
     
