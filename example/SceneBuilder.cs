@@ -48,6 +48,8 @@ public static class SceneBuilder
 		{
 			Fill(Obj(t == typeof(WorkerAction) ? "Worker" : t.Name, null).AddComponent(t));
 		}
+		// The scene's value: profile pictures come from the game server's own picture folder.
+		UnityEngine.Object.FindObjectOfType<GameServerAPI>().ImageProfilePicturesRoot = "http://localhost:8080/pictures/shizzle/profile/{0}.png";
 
 		Background background = New<Background>(null, "Background");
 		background.curAnim = background.gameObject.AddComponent<UIAnimation>();	// Background defines and steps it
@@ -81,6 +83,10 @@ public static class SceneBuilder
 		logo.spriteName = "Logo";
 		bar.logo = logo;
 		Fill(bar);
+		foreach (Component part in new Component[] { bar.homeButton, bar.caption, bar.altCaptionLine1, bar.altCaptionLine2 })
+		{
+			part.gameObject.SetActive(false);	// as on the home screen, the first one shown
+		}
 		ui.navigationBar = bar.gameObject;
 
 		// Home: the challenge list hangs on the drag object, whose pull-down refreshes it.
@@ -339,7 +345,11 @@ public static class SceneBuilder
 		if (type == typeof(UILabel) || (type == typeof(UIWidget) && texts.ContainsKey(name))) return Label(parent, name);
 		Component made = Obj(name, parent).AddComponent(type);
 		if (made is UISprite) ((UISprite)made).spriteName = name;
-		if (made is LoadingIndicator) made.gameObject.AddComponent<UISprite>().spriteName = "LoadingSpinner";
+		if (made is LoadingIndicator)
+		{
+			made.gameObject.AddComponent<UISprite>().spriteName = "LoadingSpinner";
+			made.gameObject.SetActive(false);	// spinners are off until shown
+		}
 		if (type.Assembly == game) Fill(made);
 		return made;
 	}

@@ -1,0 +1,11 @@
+using Xunit;
+
+public class FirstStartTests : GameTest
+{
+	[Fact]
+	public void FirstStartMakesAnAccountAndShowsTheWelcome()
+	{
+		StartPhone();
+		Until("welcomeText");
+	}
+}

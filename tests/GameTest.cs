@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServerStandIn;
+using Microsoft.AspNetCore.Builder;
+using TelleTor.GameServer;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one scene per process: the job tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A job test's world: a game server stand-in of its own on a free loopback port, and phones, each
+/// a folder of its own for PlayerPrefs, on which the start's scene is loaded and pointed at it.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly WebApplication server = GameServerHost.Start("http://127.0.0.1:0");
+	protected readonly string phones = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected string Address { get { return server.Urls.First(); } }
+
+	/// <summary>Switches to the named phone (its PlayerPrefs) and starts the game on it.</summary>
+	protected void StartPhone(string phone = "phone1")
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(phones, phone));
+		Player.Load(() => {
+			SceneBuilder.Build();
+			GameServerAPI api = UnityEngine.Object.FindObjectOfType<GameServerAPI>();
+			api.serverAddress = Address + "/api/";
+			api.ImageProfilePicturesRoot = Address + "/pictures/shizzle/profile/{0}.png";
+		});
+	}
+
+	/// <summary>Steps the game until the screen shows text, and fails with the screen when it does not.</summary>
+	protected string Until(string text, float seconds = 30f)
+	{
+		Assert.True(Player.RunUntil(() => Player.Screen().Contains(text), seconds), "never showed '" + text + "':\n" + Player.Screen());
+		return Player.Screen();
+	}
+
+	protected void Click(string name)
+	{
+		Assert.Equal("", Player.Click(name));
+	}
+
+	public virtual void Dispose()
+	{
+		server.StopAsync().Wait();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		if (Directory.Exists(phones)) Directory.Delete(phones, true);
+	}
+}
