@@ -400,9 +400,9 @@ namespace UI.Controllers
         public bool OnWantToFillListWithItems(bool firstTimeUpdate, int numChallenges) {
             
             loadingIndicator.gameObject.SetActive(false);
+            welcomeText.gameObject.SetActive(numChallenges == 0);
             if (numChallenges == 0)
             {
-                welcomeText.gameObject.SetActive(true);
                 matchListController.SetWelcomeTextActive(true);
             }
 

@@ -25,9 +25,8 @@ namespace UI.Controllers
 
         public void ToggleSoundsClicked()
         {
-            // The sound state is whether the GameSounds object is active, and the saved pref
-            // follows that state.
-            bool isEnabled = GameSounds.instance.gameObject.activeInHierarchy;
+            // The sound state is the saved pref (the GameSounds object is active again after a restart).
+            bool isEnabled = PlayerPrefs.GetInt("SoundsOn", 1) != 0;
             isEnabled = !isEnabled;
 
             GameSounds.instance.gameObject.SetActive(isEnabled);

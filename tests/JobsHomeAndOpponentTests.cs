@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json;
+using TelleTor.GameServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs 2-4: refreshing the home list, a new game with a random opponent, a new game by user name.</summary>
+public class JobsHomeAndOpponentTests : GameTest
+{
+	static readonly HttpClient http = new HttpClient();
+
+	// The other player plays on the server straight, with a user name of its own.
+	JsonElement Call(string route, params string[] fields)
+	{
+		Dictionary<string, string> form = new Dictionary<string, string>();
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		HttpResponseMessage answer = http.PostAsync(Address + "/api/" + route, new FormUrlEncodedContent(form)).Result;
+		return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
+	}
+
+	string Rival()
+	{
+		return Call("Auth/BasicCreateUser", "Username", "rival", "Password", "pw").GetProperty("SessionToken").GetString();
+	}
+
+	// Clicks, waits for the text, then lets the screen's slide end (clicks during a transition are dropped).
+	string Go(string click, string text)
+	{
+		Click(click);
+		string screen = Until(text);
+		Player.Wait(1);
+		return screen;
+	}
+
+	void Home()
+	{
+		StartPhone();
+		Until("welcomeText");
+		Player.Wait(1);
+	}
+
+	[Fact]
+	public void PullDownPollAndFirstStartOfADayRefreshTheList()
+	{
+		Home();
+		string rival = Rival();
+		// The stand-in names a random account "playerNNNNN" and shows it as "Player NNNNN".
+		string me = "player" + GameServerAPI.myUserDisplayName.Substring("Player ".Length);
+		int id = Call("Challenge/New", "session_token", rival, "ChallengeUserName", me, "ChallengeData", QuizSystem.GenerateRandomQuiz().ToString())
+			.GetProperty("ChallengeInfo").GetProperty("ChallengeId").GetInt32();
+
+		Assert.Equal("", Player.Drag("dragObject"));
+		string screen = Until("lblOpponent: rival");
+		Assert.Contains("state: Your turn", screen);
+		Assert.DoesNotContain("welcomeText", screen);
+
+		Call("Challenge/Delete", "session_token", rival, "ChallengeId", id.ToString());
+		Assert.DoesNotContain("rival", Until("welcomeText", 16));	// the 15 s poll
+
+		PlayerPrefs.SetString("LastLaunched", DateTime.Today.AddDays(-1).ToString());
+		Player.Execute("pause");
+		Player.Execute("resume");
+		Until("Updating challenges");
+		Assert.Equal(DateTime.Today.ToString(), PlayerPrefs.GetString("LastLaunched"));
+	}
+
+	[Fact]
+	public void RandomOpponentRetriesUntilThereIsOneAndStartsAGame()
+	{
+		// Launched earlier today: no first-start-of-day refresh runs before the account exists, so the
+		// phone holds one account only and no other player exists yet.
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(phones, "phone1"));
+		PlayerPrefs.SetString("LastLaunched", DateTime.Today.ToString());
+		Home();
+		Go("newgameButton", "btnRandomOpponent");
+		Assert.Contains("btnStartGameLabel: Retry", Go("btnRandomOpponent", "No opponent found"));
+
+		string rival = Rival();
+		Go("btnStartGame", "rival will be your opponent");
+		Go("btnStartGame", "player2Name: rival");
+		Assert.Equal(1, Call("Challenge/All", "session_token", rival).GetProperty("Challenges").GetArrayLength());
+		Go("homeButton", "lblOpponent: rival");
+	}
+
+	[Fact]
+	public void FindByUserNameIgnoresEmptyInputReportsUnknownNamesAndARunningGame()
+	{
+		Rival();
+		Home();
+		Go("newgameButton", "btnFindOpponent");
+		Go("btnFindOpponent", "buttonFind");
+		Click("buttonFind");
+		Player.Wait(1);
+		Assert.DoesNotContain("labelStatus", Player.Screen());
+
+		Player.Type("labelForInput", "nobody");
+		Assert.Contains("labelStatus: Player not found", Go("buttonFind", "There is no player named nobody"));
+		Go("buttonRetry", "buttonFind");
+		Player.Type("labelForInput", "rival");
+		Go("buttonFind", "Player found");
+		Go("btnStartGame", "player2Name: rival");
+		Go("homeButton", "lblOpponent: rival");
+
+		Go("newgameButton", "btnFindOpponent");
+		Go("btnFindOpponent", "buttonFind");
+		Player.Type("labelForInput", "rival");
+		Go("buttonFind", "Player found");
+		Go("btnStartGame", "You already have a game going with this player.");
+	}
+}
