@@ -1,5 +1,6 @@
 using System;
 
+// The easing curves the animations use (see Eases.GetEase).
 public enum EaseType
 {
 	EaseLinear,

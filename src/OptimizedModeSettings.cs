@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// In prerender mode the background is drawn once into a texture and redrawn only when marked
-/// dirty (while the background camera moves).
+/// dirty (while the background camera moves). Nothing is drawn here: the mark is only kept.
 /// </summary>
 public class OptimizedModeSettings : MonoBehaviour
 {

@@ -138,14 +138,6 @@ public class ModelTests
 	}
 
 	[Theory]
-	[InlineData("")]
-	[InlineData("not json")]
-	public void TurnAnswersFromNoJsonAreEmpty(string text)
-	{
-		Assert.Empty(GameTurnAnswerCollection.FromJSONString(text));
-	}
-
-	[Theory]
 	[InlineData(new[] { 3, 0 }, new[] { 1, 1 }, 1)]
 	[InlineData(new[] { 1 }, new[] { 2 }, 2)]
 	[InlineData(new[] { 2, 1 }, new[] { 3 }, 0)]

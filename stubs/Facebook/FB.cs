@@ -44,7 +44,6 @@ public static class FB
 
 	public static bool IsLoggedIn { get; private set; }
 	public static string AccessToken { get; private set; } = string.Empty;
-	public static string UserId { get; private set; } = string.Empty;
 
 	static JSONNode Graph()
 	{
@@ -72,11 +71,11 @@ public static class FB
 			Answer(callback, null, "No Facebook account on this phone");
 			return;
 		}
-		UserId = graph["me"]["id"];
-		AccessToken = "standin|" + UserId + "|" + graph["me"]["name"].Value;
+		string userId = graph["me"]["id"];
+		AccessToken = "standin|" + userId + "|" + graph["me"]["name"].Value;
 		IsLoggedIn = true;
 		JSONClass answer = new JSONClass();
-		answer["user_id"] = UserId;
+		answer["user_id"] = userId;
 		answer["access_token"] = AccessToken;
 		Answer(callback, answer.ToString());
 	}
@@ -85,7 +84,6 @@ public static class FB
 	{
 		IsLoggedIn = false;
 		AccessToken = string.Empty;
-		UserId = string.Empty;
 	}
 
 	/// <summary>GET /me/friends and /me/invitable_friends (once logged in), DELETE /REQUEST_ID; the query string is ignored.</summary>
@@ -101,7 +99,7 @@ public static class FB
 				return;
 			}
 			JSONClass answer = new JSONClass();
-			answer["data"] = graph[path.Substring(4)].AsArray ?? new JSONArray();
+			answer["data"] = graph[path.Substring(4)].AsArray;
 			Answer(callback, answer.ToString());
 		}
 		else if (method == Facebook.HttpMethod.DELETE && path.Length > 1)
@@ -109,7 +107,7 @@ public static class FB
 			string id = path.Substring(1);
 			bool inFile = false;
 			if (graph != null)
-				foreach (JSONNode r in graph["requests"].AsArray ?? new JSONArray())
+				foreach (JSONNode r in graph["requests"].AsArray)
 					inFile |= r.Value == id;
 			if (sentRequests.Remove(id) || (inFile && deletedFileRequests.Add(id)))
 				Answer(callback, "{\"success\":true}");

@@ -85,7 +85,7 @@ public static class MiniJSON
 	{
 		if (value == null)
 			sb.Append("null");
-		else if (value is string || value is char)
+		else if (value is string)
 			sb.Append('"').Append(JsonEncodedText.Encode(value.ToString(), JavaScriptEncoder.UnsafeRelaxedJsonEscaping).ToString()).Append('"');
 		else if (value is bool)
 			sb.Append((bool)value ? "true" : "false");
@@ -117,7 +117,7 @@ public static class MiniJSON
 			}
 			sb.Append(']');
 		}
-		else if (value.GetType().IsPrimitive || value is decimal)
+		else if (value.GetType().IsPrimitive)
 			sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
 		else
 			Write(sb, value.ToString());

@@ -10,8 +10,6 @@ public class EventDelegate
 	public MonoBehaviour target;
 	public string methodName;
 
-	public EventDelegate() { }
-
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		this.target = target;

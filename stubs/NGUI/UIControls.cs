@@ -6,30 +6,20 @@ public class UIButtonColor : MonoBehaviour
 {
 	public enum State { Normal, Disabled }
 
-	[SerializeField] State mState = State.Normal;
-
-	public State state { get { return mState; } }
-
-	// Only the look changes (nothing is drawn here); clicks depend on the collider.
-	public void SetState(State state, bool instant)
-	{
-		mState = state;
-	}
+	// In NGUI only the look changes, and nothing is drawn here; clicks depend on the collider.
+	public void SetState(State state, bool instant) { }
 }
 
 public class UIButton : UIButtonColor
 {
 	public UILabel buttonLabel;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	[SerializeField] string mNormalSprite;
 
 	// The sprite shown in the normal state: the UISprite on the button's object.
 	public string normalSprite
 	{
-		get { return mNormalSprite; }
 		set
 		{
-			mNormalSprite = value;
 			UISprite sprite = GetComponent<UISprite>();
 			if (sprite != null) sprite.spriteName = value;
 		}
@@ -43,21 +33,10 @@ public class UIButton : UIButtonColor
 
 public class UIInput : MonoBehaviour
 {
-	static UIInput selection;
-
 	public string value = "";
+	public bool isSelected;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
-
-	public bool isSelected
-	{
-		get { return selection == this; }
-		set
-		{
-			if (value) selection = this;
-			else if (selection == this) selection = null;
-		}
-	}
 
 	public void EnsureSelected()
 	{

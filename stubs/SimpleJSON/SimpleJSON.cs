@@ -1,5 +1,4 @@
 // Stand-in for the SimpleJSON library (JSON, JSONNode, JSONClass, JSONArray, JSONData); written from the game's callers.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -72,7 +71,6 @@ namespace SimpleJSON
 		public virtual JSONNode this[int index]
 		{
 			get { return new JSONLazy(null, null); }
-			set { }
 		}
 
 		public virtual string Value
@@ -85,13 +83,8 @@ namespace SimpleJSON
 			get { return 0; }
 		}
 
-		public virtual void Add(string key, JSONNode item)
+		public virtual void Add(JSONNode item)
 		{
-		}
-
-		public void Add(JSONNode item)
-		{
-			Add(null, item);
 		}
 
 		internal virtual bool IsNull
@@ -125,7 +118,7 @@ namespace SimpleJSON
 			get { return (float)AsDouble; }
 		}
 
-		public double AsDouble
+		double AsDouble
 		{
 			get
 			{
@@ -207,24 +200,9 @@ namespace SimpleJSON
 			set { items[key] = value ?? new JSONData((string)null); }
 		}
 
-		public override JSONNode this[int index]
-		{
-			get { return index >= 0 && index < items.Count ? items.GetAt(index).Value : new JSONLazy(null, null); }
-			set
-			{
-				if (index >= 0 && index < items.Count)
-					items.SetAt(index, value);
-			}
-		}
-
 		public override int Count
 		{
 			get { return items.Count; }
-		}
-
-		public override void Add(string key, JSONNode item)
-		{
-			this[key ?? Guid.NewGuid().ToString()] = item;
 		}
 
 		protected override IEnumerable<JSONNode> Children
@@ -257,13 +235,6 @@ namespace SimpleJSON
 		public override JSONNode this[int index]
 		{
 			get { return index >= 0 && index < items.Count ? items[index] : new JSONLazy(null, null); }
-			set
-			{
-				if (index >= 0 && index < items.Count)
-					items[index] = value ?? new JSONData((string)null);
-				else
-					Add(value);
-			}
 		}
 
 		public override int Count
@@ -271,7 +242,7 @@ namespace SimpleJSON
 			get { return items.Count; }
 		}
 
-		public override void Add(string key, JSONNode item)
+		public override void Add(JSONNode item)
 		{
 			items.Add(item ?? new JSONData((string)null));
 		}
@@ -307,10 +278,6 @@ namespace SimpleJSON
 		}
 
 		public JSONData(float f) : this(f.ToString("R", CultureInfo.InvariantCulture), false)
-		{
-		}
-
-		public JSONData(double d) : this(d.ToString("R", CultureInfo.InvariantCulture), false)
 		{
 		}
 
@@ -370,12 +337,6 @@ namespace SimpleJSON
 			set { Become(new JSONClass())[k] = value; }
 		}
 
-		public override JSONNode this[int index]
-		{
-			get { return real is null ? new JSONLazy(null, null) : real[index]; }
-			set { Become(new JSONArray())[index] = value; }
-		}
-
 		public override string Value
 		{
 			get { return real is null ? null : real.Value; }
@@ -386,9 +347,9 @@ namespace SimpleJSON
 			get { return real is null ? 0 : real.Count; }
 		}
 
-		public override void Add(string k, JSONNode item)
+		public override void Add(JSONNode item)
 		{
-			Become(k == null ? (JSONNode)new JSONArray() : new JSONClass()).Add(k, item);
+			Become(new JSONArray()).Add(item);
 		}
 
 		internal override bool IsNull

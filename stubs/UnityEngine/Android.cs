@@ -9,21 +9,13 @@ namespace UnityEngine
 		public AndroidJavaException(string message) : base(message) { }
 	}
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
-		const string UnityPlayer = "com.unity3d.player.UnityPlayer", Push = "com.telletor.gcm.MainActivity";
+		internal const string UnityPlayer = "com.unity3d.player.UnityPlayer", Push = "com.telletor.gcm.MainActivity";
 		static readonly Dictionary<string, object> pushStatics = new Dictionary<string, object>();
 		readonly string className;
 
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			if (!(this is AndroidJavaClass)) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
-			if (className != UnityPlayer && className != Push)
-				throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
-			this.className = className;
-		}
-
-		internal AndroidJavaObject(string className, bool instance) { this.className = className; }
+		internal AndroidJavaObject(string className) { this.className = className; }
 
 		AndroidJavaException NoSuch(string member)
 		{
@@ -33,9 +25,7 @@ namespace UnityEngine
 		public T GetStatic<T>(string fieldName)
 		{
 			if (className == UnityPlayer && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))
-				return (T)(object)new AndroidJavaObject("android.app.Activity", true);
-			object v;
-			if (className == Push && pushStatics.TryGetValue(fieldName, out v) && v is T) return (T)v;
+				return (T)(object)new AndroidJavaObject("android.app.Activity");
 			throw NoSuch(fieldName);
 		}
 
@@ -71,14 +61,14 @@ namespace UnityEngine
 			if (go != null) go.SendMessage(method, arg);
 		}
 
-		public void Call(string methodName, params object[] args) { throw NoSuch(methodName); }
 		public T Call<T>(string methodName, params object[] args) { throw NoSuch(methodName); }
-		public T CallStatic<T>(string methodName, params object[] args) { throw NoSuch(methodName); }
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className) { }
+		public AndroidJavaClass(string className) : base(className)
+		{
+			if (className != UnityPlayer && className != Push) throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className);
+		}
 	}
 }

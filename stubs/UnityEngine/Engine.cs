@@ -286,16 +286,15 @@ namespace UnityEngine
 
 		// Instantiate
 
-		internal static Object Clone(Object original)
+		internal static GameObject Clone(GameObject src)
 		{
-			GameObject src = original as GameObject ?? ((Component)original).gameObject;
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject root = CloneTree(src, null, map);
 			foreach (KeyValuePair<object, object> pair in map.ToList())
 				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map, 0);
 			root.name = src.name + "(Clone)";
 			if (root.activeInHierarchy) Activate(root);
-			return (Object)map[original];
+			return root;
 		}
 
 		static GameObject CloneTree(GameObject s, Transform parent, Dictionary<object, object> map)

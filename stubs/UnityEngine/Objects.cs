@@ -30,16 +30,13 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.QueueDestroy(obj); }
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original); }
+		public static Object Instantiate(Object original) { return Engine.Clone((GameObject)original); }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type)
+		public static T FindObjectOfType<T>() where T : Object
 		{
 			foreach (GameObject go in Engine.objects.ToArray())
-				if (!go.destroyed && go.activeInHierarchy) {
-					if (type.IsInstanceOfType(go)) return go;
-					foreach (Component c in go.components) if (type.IsInstanceOfType(c)) return c;
-				}
+				if (go.activeInHierarchy)
+					foreach (Component c in go.components) if (c is T) return (T)(Object)c;
 			return null;
 		}
 	}
@@ -50,7 +47,6 @@ namespace UnityEngine
 		internal bool _activeSelf = true;
 		Transform _transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -104,7 +100,6 @@ namespace UnityEngine
 			foreach (T c in GetComponentsInChildren<T>(false)) return c;
 			return default(T);
 		}
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> found = new List<T>();
@@ -143,13 +138,10 @@ namespace UnityEngine
 		public Transform transform { get { return _gameObject.transform; } }
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
 		public Collider collider { get { return _gameObject.collider; } }
-		public Renderer renderer { get { return _gameObject.renderer; } }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -187,11 +179,7 @@ namespace UnityEngine
 			get { return _parent == null ? localPosition : _parent.position + localPosition; }
 			set { localPosition = _parent == null ? value : value - _parent.position; }
 		}
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
+		public Vector3 localEulerAngles { set { localRotation = Quaternion.Euler(value); } }
 
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
@@ -218,7 +206,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 	}
 
 	public sealed class Coroutine

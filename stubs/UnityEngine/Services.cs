@@ -29,7 +29,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android }
+	public enum RuntimePlatform { Android }
 
 	public static class Application
 	{
@@ -67,10 +67,8 @@ namespace UnityEngine
 			values = new Dictionary<string, object>();
 			if (File.Exists(file))
 				foreach (JsonProperty p in JsonDocument.Parse(File.ReadAllText(file)).RootElement.EnumerateObject()) {
-					int i;
 					if (p.Value.ValueKind == JsonValueKind.String) values[p.Name] = p.Value.GetString();
-					else if (p.Value.TryGetInt32(out i)) values[p.Name] = i;
-					else values[p.Name] = p.Value.GetSingle();
+					else values[p.Name] = p.Value.GetInt32();
 				}
 			return values;
 		}
@@ -83,7 +81,6 @@ namespace UnityEngine
 
 		static void Save() { File.WriteAllText(loadedFrom ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values())); }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key, int defaultValue = 0)
 		{
@@ -109,19 +106,17 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		public byte[] bytes { get; internal set; }
-		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+		public string text { get; internal set; }
 	}
 
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object
 		{
-			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
-			if (typeof(T) != typeof(TextAsset) || !Directory.Exists(dir)) return null;
-			string file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f).FirstOrDefault();
+			string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
+			string file = Directory.Exists(dir) ? Directory.GetFiles(dir, path + ".*").FirstOrDefault() : null;
 			if (file == null) return null;
-			return (T)(Object)new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
+			return (T)(Object)new TextAsset { name = path, text = File.ReadAllText(file) };
 		}
 	}
 
@@ -137,15 +132,12 @@ namespace UnityEngine
 		public static bool anyKeyDown { get { return false; } }
 	}
 
-	public class Texture : Object
-	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
-
-	public class Texture2D : Texture
+	public class Texture2D : Object
 	{
 		byte[] png;
+
+		public int width { get; private set; }
+		public int height { get; private set; }
 
 		public Texture2D(int width, int height)
 		{
@@ -213,12 +205,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color = Color.white;
-		public Texture mainTexture;
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		Material _material;
 		public Material material
 		{
@@ -242,9 +232,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null && enabled; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
 		public void PlayOneShot(AudioClip shot, float volumeScale = 1f) { }
 	}
 }

@@ -12,24 +12,21 @@ namespace UnityEngine
 	public class WWWForm
 	{
 		internal List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		internal List<(string field, byte[] data, string fileName, string mimeType)> files = new List<(string, byte[], string, string)>();
+		internal List<KeyValuePair<string, byte[]>> files = new List<KeyValuePair<string, byte[]>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-		{
-			files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-		}
+		public void AddBinaryData(string fieldName, byte[] contents) { files.Add(new KeyValuePair<string, byte[]>(fieldName, contents)); }
 
 		internal HttpContent Content()
 		{
 			if (files.Count == 0) return new FormUrlEncodedContent(fields);
 			MultipartFormDataContent m = new MultipartFormDataContent();
 			foreach (KeyValuePair<string, string> f in fields) m.Add(new StringContent(f.Value, Encoding.UTF8), f.Key);
-			foreach (var f in files) {
-				ByteArrayContent b = new ByteArrayContent(f.data);
-				b.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(f.mimeType);
-				m.Add(b, f.field, f.fileName);
+			foreach (KeyValuePair<string, byte[]> f in files) {
+				ByteArrayContent b = new ByteArrayContent(f.Value);
+				b.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+				m.Add(b, f.Key, f.Key + ".dat");
 			}
 			return m;
 		}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using SimpleJSON;
 
@@ -13,14 +12,7 @@ namespace TelleTor.GameServer
 
 		public IEnumerator Parse(string aJson)
 		{
-			try
-			{
-				data = JSON.Parse(aJson);
-			}
-			catch(Exception)
-			{
-				data = null;
-			}
+			data = JSON.Parse(aJson);
 			yield break;
 		}
 

@@ -54,7 +54,7 @@ namespace TelleTor.GameServer.Models
 		public static GameTurnAnswerCollection FromJSONString(string json)
 		{
 			GameTurnAnswerCollection collection = new GameTurnAnswerCollection();
-			JSONNode node = string.IsNullOrEmpty(json) ? null : JSON.Parse(json);
+			JSONNode node = JSON.Parse(json);
 			JSONArray array = node == null ? null : node.AsArray;
 			if(array == null)
 			{

@@ -7,7 +7,5 @@ namespace TelleTor.GameServer.Models
 	{
 		Pending,
 		Approved,
-		Rejected,
-		Reported,
 	}
 }

@@ -3,6 +3,9 @@ using SimpleJSON;
 
 namespace TelleTor.GameServer.Models.Feed
 {
+	/// <summary>
+	/// A feed post as Feed/List answers it, with its comments.
+	/// </summary>
 	public class Post
 	{
 		public string Id;

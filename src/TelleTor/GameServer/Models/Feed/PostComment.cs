@@ -2,6 +2,9 @@ using SimpleJSON;
 
 namespace TelleTor.GameServer.Models.Feed
 {
+	/// <summary>
+	/// A comment on a feed post, as Feed/List and Feed/CreatePostComment answer it.
+	/// </summary>
 	public class PostComment
 	{
 		public string Id;
