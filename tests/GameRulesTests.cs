@@ -52,8 +52,7 @@ public class GameRulesTests : GameTest
 	void Home()
 	{
 		MatchListController.isDirty = false;	// a new phone is a new process: no list left from the last scene
-		StartPhone();
-		Assert.True(Player.RunUntil(() => GameServerAPI.IsLoggedIn && !UIController.instance.isInTransition && Player.Screen().Contains("welcomeText")));
+		NewPhone();
 	}
 
 	/// <summary>Home, then the game screen switched on (its Awake run) for direct calls.</summary>

@@ -33,6 +33,22 @@ public abstract class GameTest : IDisposable
 		});
 	}
 
+	/// <summary>
+	/// Starts a new phone and waits until its first start has settled: the account made, no request in
+	/// flight (the first start's token error and reload included), no transition, the welcome shown.
+	/// </summary>
+	protected void NewPhone(string phone = "phone1")
+	{
+		StartPhone(phone);
+		Func<bool> settled = () => GameServerAPI.IsLoggedIn && !Engine.Busy && !UI.Controllers.UIController.instance.isInTransition
+			&& Player.Screen().Contains("welcomeText");
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(Player.RunUntil(settled, 30f), "the first start never settled:\n" + Player.Screen());
+			Player.Step(10);
+		}
+	}
+
 	/// <summary>Steps the game until the screen shows text, and fails with the screen when it does not.</summary>
 	protected string Until(string text, float seconds = 30f)
 	{

@@ -36,8 +36,7 @@ public class JobsFacebookTests : GameTest
 
 	void Home()
 	{
-		StartPhone();
-		Until("welcomeText");	// a new account's home, after the first start's reload
+		NewPhone();
 		Player.Wait(1);
 	}
 

@@ -12,11 +12,10 @@ using Xunit;
 public class JobsGameTests : GameTest
 {
 	/// <summary>A new phone up to its settled home screen; returns its user name ("playerN" for "Player N").</summary>
-	string NewPhone(string phone)
+	new string NewPhone(string phone)
 	{
 		MatchListController.isDirty = false;	// a new phone is a new process: no list left from the last scene
-		StartPhone(phone);
-		Assert.True(Player.RunUntil(() => GameServerAPI.IsLoggedIn && !UIController.instance.isInTransition && Player.Screen().Contains("welcomeText")));
+		base.NewPhone(phone);
 		return "player" + GameServerAPI.myUserDisplayName.Substring("Player ".Length);
 	}
 

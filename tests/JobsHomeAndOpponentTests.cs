@@ -37,8 +37,7 @@ public class JobsHomeAndOpponentTests : GameTest
 
 	void Home()
 	{
-		StartPhone();
-		Until("welcomeText");
+		NewPhone();
 		Player.Wait(1);
 	}
 

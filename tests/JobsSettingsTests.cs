@@ -7,7 +7,7 @@ public class JobsSettingsTests : GameTest
 	// Starts the phone and opens the settings on its home screen.
 	string Settings(string phone)
 	{
-		StartPhone(phone);
+		NewPhone(phone);
 		return OpenSettings();
 	}
 

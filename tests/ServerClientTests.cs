@@ -15,8 +15,7 @@ public class ServerClientTests : GameTest
 	// Starts the phone and waits for its account; returns its user id.
 	int Phone(string phone)
 	{
-		StartPhone(phone);
-		Until("welcomeText");
+		NewPhone(phone);
 		return GameServerAPI.myUserId;
 	}
 
