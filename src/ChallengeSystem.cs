@@ -37,8 +37,20 @@ public class ChallengeSystem : MonoBehaviour {
 	/// 1 or 2 for the player with more right answers in the turns so far, 0 for a draw.
 	/// </summary>
 	public static int GetWinnerPlayerNumber(Challenge ch) {
-		int player1Right = 0;
-		int player2Right = 0;
+		int player1Right, player2Right;
+		CountRightAnswers(ch, out player1Right, out player2Right);
+		if (player1Right == player2Right) {
+			return 0;
+		}
+		return player1Right > player2Right ? 1 : 2;
+	}
+
+	/// <summary>
+	/// Each player's right answers in the turns so far.
+	/// </summary>
+	public static void CountRightAnswers(Challenge ch, out int player1Right, out int player2Right) {
+		player1Right = 0;
+		player2Right = 0;
 		foreach (ChallengeTurn turn in ch.Turns) {
 			foreach (GameTurnAnswers answer in GameTurnAnswerCollection.FromJSONString(turn.TurnData)) {
 				if (!answer.rightAnswer) {
@@ -51,10 +63,6 @@ public class ChallengeSystem : MonoBehaviour {
 				}
 			}
 		}
-		if (player1Right == player2Right) {
-			return 0;
-		}
-		return player1Right > player2Right ? 1 : 2;
 	}
 
 	static string Key(string what, Challenge ch) {

@@ -18,16 +18,8 @@ public class FinalScoreScreen : MonoBehaviour
 	public void Show(Action didDismiss, Challenge ch)
 	{
 		this.didDismiss = didDismiss;
-		int player1Score = 0, player2Score = 0;
-		foreach (ChallengeTurn turn in ch.Turns)
-		{
-			foreach (GameTurnAnswers answer in GameTurnAnswerCollection.FromJSONString(turn.TurnData))
-			{
-				if (!answer.rightAnswer) continue;
-				if (turn.UserId == ch.Player1Id) player1Score++;
-				else player2Score++;
-			}
-		}
+		int player1Score, player2Score;
+		ChallengeSystem.CountRightAnswers(ch, out player1Score, out player2Score);
 		player1Name.text = ch.Player1DisplayName;
 		player2Name.text = ch.Player2DisplayName;
 		lblScore.text = player1Score + " - " + player2Score;
