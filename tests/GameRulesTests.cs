@@ -51,7 +51,6 @@ public class GameRulesTests : GameTest
 	/// <summary>The start's scene on a new phone, up to its settled home screen.</summary>
 	void Home()
 	{
-		MatchListController.isDirty = false;	// a new phone is a new process: no list left from the last scene
 		NewPhone();
 	}
 

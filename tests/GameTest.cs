@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using GameServerStandIn;
 using Microsoft.AspNetCore.Builder;
 using TelleTor.GameServer;
+using UI.ElementControllers;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +20,8 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+	static readonly HttpClient http = new HttpClient();
+
 	protected readonly WebApplication server = GameServerHost.Start("http://127.0.0.1:0");
 	protected readonly string phones = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
@@ -39,6 +45,7 @@ public abstract class GameTest : IDisposable
 	/// </summary>
 	protected void NewPhone(string phone = "phone1")
 	{
+		MatchListController.isDirty = false;	// a new phone is a new process: no list left from the last scene
 		StartPhone(phone);
 		Func<bool> settled = () => GameServerAPI.IsLoggedIn && !Engine.Busy && !UI.Controllers.UIController.instance.isInTransition
 			&& Player.Screen().Contains("welcomeText");
@@ -54,6 +61,15 @@ public abstract class GameTest : IDisposable
 	{
 		Assert.True(Player.RunUntil(() => Player.Screen().Contains(text), seconds), "never showed '" + text + "':\n" + Player.Screen());
 		return Player.Screen();
+	}
+
+	/// <summary>Someone playing on the server straight: a form posted to a route, and its answer.</summary>
+	protected JsonElement Call(string route, params string[] fields)
+	{
+		Dictionary<string, string> form = new Dictionary<string, string>();
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		HttpResponseMessage answer = http.PostAsync(Address + "/api/" + route, new FormUrlEncodedContent(form)).Result;
+		return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
 	}
 
 	protected void Click(string name)

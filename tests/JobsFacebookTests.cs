@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using TelleTor.GameServer;
 using UnityEngine;
@@ -12,7 +9,6 @@ using Xunit;
 /// <summary>Jobs 5, 6, 13 and 15: the Facebook parts, with this phone's Facebook account in a graph file.</summary>
 public class JobsFacebookTests : GameTest
 {
-	static readonly HttpClient http = new HttpClient();
 	const string Alice = "{\"id\": \"1001\", \"name\": \"Alice Anders\"}";
 	const string Bob = "{\"id\": \"1002\", \"name\": \"Bob Berg\"}";
 
@@ -23,15 +19,6 @@ public class JobsFacebookTests : GameTest
 		string path = Path.Combine(directory, "graph.json");
 		File.WriteAllText(path, "{\"me\": " + me + ", " + rest + "}");
 		Environment.SetEnvironmentVariable("FACEBOOK_GRAPH", path);
-	}
-
-	// Someone playing on the server straight: what it answers.
-	JsonElement Call(string route, params string[] fields)
-	{
-		Dictionary<string, string> form = new Dictionary<string, string>();
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		HttpResponseMessage answer = http.PostAsync(Address + "/api/" + route, new FormUrlEncodedContent(form)).Result;
-		return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
 	}
 
 	void Home()

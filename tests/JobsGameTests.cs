@@ -14,7 +14,6 @@ public class JobsGameTests : GameTest
 	/// <summary>A new phone up to its settled home screen; returns its user name ("playerN" for "Player N").</summary>
 	new string NewPhone(string phone)
 	{
-		MatchListController.isDirty = false;	// a new phone is a new process: no list left from the last scene
 		base.NewPhone(phone);
 		return "player" + GameServerAPI.myUserDisplayName.Substring("Player ".Length);
 	}

@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Text.Json;
 using TelleTor.GameServer;
 using UnityEngine;
 using Xunit;
@@ -10,17 +7,6 @@ using Xunit;
 /// <summary>Jobs 2-4: refreshing the home list, a new game with a random opponent, a new game by user name.</summary>
 public class JobsHomeAndOpponentTests : GameTest
 {
-	static readonly HttpClient http = new HttpClient();
-
-	// The other player plays on the server straight, with a user name of its own.
-	JsonElement Call(string route, params string[] fields)
-	{
-		Dictionary<string, string> form = new Dictionary<string, string>();
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		HttpResponseMessage answer = http.PostAsync(Address + "/api/" + route, new FormUrlEncodedContent(form)).Result;
-		return JsonDocument.Parse(answer.Content.ReadAsStringAsync().Result).RootElement;
-	}
-
 	string Rival()
 	{
 		return Call("Auth/BasicCreateUser", "Username", "rival", "Password", "pw").GetProperty("SessionToken").GetString();
