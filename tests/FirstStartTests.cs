@@ -25,10 +25,8 @@ public class FirstStartTests : GameTest
 
 		address = Address + "/api/";
 		UnityEngine.Object.FindObjectOfType<GameServerAPI>().serverAddress = address;
-		// Two alerts (the account and the list), each with its Retry.
+		// One alert: the list waits for the account.
 		Click("button");
-		Player.Wait(1);
-		Click("button");
-		Until("welcomeText");
+		Assert.DoesNotContain("Error connecting to game", Until("welcomeText"));
 	}
 }

@@ -41,7 +41,7 @@ public abstract class GameTest : IDisposable
 
 	/// <summary>
 	/// Starts a new phone and waits until its first start has settled: the account made, no request in
-	/// flight (the first start's token error and reload included), no transition, the welcome shown.
+	/// flight, no transition, the welcome shown.
 	/// </summary>
 	protected void NewPhone(string phone = "phone1")
 	{
@@ -49,11 +49,8 @@ public abstract class GameTest : IDisposable
 		StartPhone(phone);
 		Func<bool> settled = () => GameServerAPI.IsLoggedIn && !Engine.Busy && !UI.Controllers.UIController.instance.isInTransition
 			&& Player.Screen().Contains("welcomeText");
-		for (int i = 0; i < 2; i++)
-		{
-			Assert.True(Player.RunUntil(settled, 30f), "the first start never settled:\n" + Player.Screen());
-			Player.Step(10);
-		}
+		Assert.True(Player.RunUntil(settled, 30f), "the first start never settled:\n" + Player.Screen());
+		Player.Step(10);
 	}
 
 	/// <summary>Steps the game until the screen shows text, and fails with the screen when it does not.</summary>

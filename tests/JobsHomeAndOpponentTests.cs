@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using TelleTor.GameServer;
 using UnityEngine;
 using Xunit;
@@ -55,10 +54,7 @@ public class JobsHomeAndOpponentTests : GameTest
 	[Fact]
 	public void RandomOpponentRetriesUntilThereIsOneAndStartsAGame()
 	{
-		// Launched earlier today: no first-start-of-day refresh runs before the account exists, so the
-		// phone holds one account only and no other player exists yet.
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(phones, "phone1"));
-		PlayerPrefs.SetString("LastLaunched", DateTime.Today.ToString());
+		// A new phone's first start makes one account, so no other player exists yet.
 		Home();
 		Go("newgameButton", "btnRandomOpponent");
 		Assert.Contains("btnStartGameLabel: Retry", Go("btnRandomOpponent", "No opponent found"));

@@ -256,7 +256,8 @@ namespace UI.Controllers
             // refresh.
             int res = DateTime.Compare(lastlaunchdate, DateTime.Today);
             // last launch is before today
-            if (res < 0)
+            // Without a session the list waits for the new account (TryCreateUser), as the poll does.
+            if (res < 0 && GameServerAPI.IsLoggedIn)
             {
                 Debug.Log("Time for a update of the questions in the game.");
 
