@@ -73,7 +73,8 @@ public static class Player
 		return (int)Math.Round(seconds * 60f);
 	}
 
-	// One frame: in the console it waits for the frame's time; elsewhere it only lets a request in flight get ahead.
+	// One frame: in the console it waits for the frame's time; elsewhere only while a request is in flight, so
+	// a request has the real time a phone would give it.
 	static void Frame()
 	{
 		if (clock != null)
@@ -81,7 +82,7 @@ public static class Player
 			int ms = (int)(frames * 1000 / 60 - clock.ElapsedMilliseconds);
 			if (ms > 0) Thread.Sleep(ms);
 		}
-		else if (Engine.Busy) Thread.Sleep(1);
+		else if (Engine.Busy) Thread.Sleep(1000 / 60);
 		Engine.Step();
 		frames++;
 	}
