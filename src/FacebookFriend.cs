@@ -57,6 +57,7 @@ public class FacebookFriend
 		if (!string.IsNullOrEmpty (www.error))
 		{
 			Debug.LogError ("Could not fetch picture for: " + id);
+			yield break;
 		}
 
 		FacebookWrapper.instance.SaveFBPictureToCache(id, www.texture);

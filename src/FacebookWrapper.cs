@@ -279,10 +279,6 @@ public class FacebookWrapper : MonoBehaviour
 	public void InitFacebook()
 	{
 		Debug.Log("Facebook init start");
-		// Set before FB.Init returns, so Login treats the SDK as ready even while SetInit has not
-		// yet run.
-		isInit = true;
-
 		FB.Init(SetInit, OnHideUnity);
 		Debug.Log("Facebook init done");
 
@@ -353,6 +349,8 @@ public class FacebookWrapper : MonoBehaviour
 
 	void SetInit()
 	{
+		// Login treats the SDK as ready only from here on.
+		isInit = true;
 		FB.PublishInstall(null);
 		// Deep links are checked only once, after the SDK reports init.
 		GetAndParseDeepLink();

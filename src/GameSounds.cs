@@ -172,7 +172,7 @@ public class GameSounds : MonoBehaviour {
 				musicSource.clip = backgroundMusic;
 				musicSource.loop = true;
 				musicBaseVolume = menuVolume;
-				musicSource.volume = musicBaseVolume;
+				musicSource.volume = musicBaseVolume * musicVolume;
 				musicSource.Play();
 			}
 		}
@@ -329,8 +329,11 @@ public class GameSounds : MonoBehaviour {
 		this.crossFadeDur = tDur;
 		this.crossFade = true;
 		this.crossFadeCallback = act;
-		this.crossFadeFrom = fromVol;
-		this.crossFadeTo = toVol;
+		// Update scales the fade by base, music and master volume, so the absolute volumes are
+		// turned into that factor; with no volume at all any factor gives silence.
+		float fullVol = musicBaseVolume * musicVolume * masterVolumen;
+		this.crossFadeFrom = fullVol > 0f ? fromVol / fullVol : 0f;
+		this.crossFadeTo = fullVol > 0f ? toVol / fullVol : 0f;
 		if (overrideAct != null) {
 			overrideAct.Invoke();
 		}

@@ -78,7 +78,7 @@ public class PushNotifications : MonoBehaviour {
 	}
 
 	private void CheckRemoteNotifications() {
-		if (Application.platform == RuntimePlatform.Android) {
+		if (Application.platform == RuntimePlatform.Android && pushEnabled) {
 			gcmClass.CallStatic("checkForPushNotificationExtras", currentActivity);
 		}
 	}
@@ -173,7 +173,7 @@ public class PushNotifications : MonoBehaviour {
 	}
 	
 	public void OnRegisteredFailed(string error) {
-		error_cb(error);
+		if (error_cb != null) error_cb(error);
 	}
 	
 	public void OnRegistered(string reg) {

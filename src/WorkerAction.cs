@@ -119,11 +119,10 @@ public class WorkerAction : MonoBehaviour
 				}
 				else if (act.type == 2)
 				{
-					// A step callback is invoked every frame, but Invoke clears cb after the first
-					// call, so later frames do nothing. It leaves the list only if KillCurrentStep
-					// is called during that first call.
+					// A step callback is invoked every frame until KillCurrentStep is called
+					// during one of its calls.
 					instance.killCurrentStep = false;
-					act.Invoke();
+					if (act.cb != null) act.cb();
                     
 					if (instance.killCurrentStep)
 					{
@@ -137,7 +136,7 @@ public class WorkerAction : MonoBehaviour
                     if (act.delay <= 0f)
                     {
                         act.Invoke();
-                        act.state = -1;
+                        if (act.state != 1) act.state = -1;
                         act.kill = true;
                     }
                 }

@@ -160,6 +160,19 @@ public class GameRulesTests : GameTest
 	}
 
 	[Fact]
+	public void MusicFadesToTheMenuVolume()
+	{
+		Home();
+		GameSounds sounds = GameSounds.instance;
+		sounds.backgroundMusic = new AudioClip();
+		sounds.musicSource.enabled = true;
+		sounds.menuVolume = 0.5f;
+		sounds.SetMenu();
+		Player.Wait(2.5f);
+		Assert.Equal(0.5, sounds.musicSource.volume, 3);
+	}
+
+	[Fact]
 	public void AnAnimationInterpolatesBetweenTheKeysAroundItsTime()
 	{
 		StartPhone();

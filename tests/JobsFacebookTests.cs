@@ -54,6 +54,7 @@ public class JobsFacebookTests : GameTest
 		Assert.Contains("name: Bob Berg", list);
 		Assert.Contains("lblInvite", list);
 		Player.Wait(1);
+		Assert.Null(FacebookWrapper.instance.GetFBPictureFromCache("1002", 100, 100));	// its picture could not be had
 		Next("FacebookFriend(Clone)", "player2Name: Bob Berg");
 
 		Next("homeButton", "newgameButton");

@@ -115,6 +115,19 @@ public class ModelTests
 	}
 
 	[Fact]
+	public void FacebookFriendsChallengeIsTheFirstFetchedWithTheirId()
+	{
+		Challenge first = Parse(ServerChallenge(2, 1, "Completed")), second = Parse(ServerChallenge(3, 1, "Active"));
+		Challenge.currentFetchedChallenges = new List<Challenge> { new Challenge { ChallengeId = 1 }, first, second };	// no Facebook ids at all
+		try {
+			Assert.Same(first, Challenge.GetChallengeVsFBPlayer("10001"));
+			Assert.Null(Challenge.GetChallengeVsFBPlayer("10002"));
+		} finally {
+			Challenge.currentFetchedChallenges = null;
+		}
+	}
+
+	[Fact]
 	public void ActionCacheKeepsIntStringAndBoolParamsInOrder()
 	{
 		string turnData = Answers(2);

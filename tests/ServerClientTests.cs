@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using SimpleJSON;
 using TelleTor.GameServer;
@@ -63,7 +64,11 @@ public class ServerClientTests : GameTest
 	public void ImagesUploadListVoteReportAndStats()
 	{
 		int owner = Phone("owner");
-		Image image = Ok<Image>((s, e) => GameServerAPI.DoUploadImage(new Texture2D(3, 2), 42.5f, "goal", s, e));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");	// a phone that writes 42.5 as 42,5
+		Image image;
+		try { image = Ok<Image>((s, e) => GameServerAPI.DoUploadImage(new Texture2D(3, 2), 42.5f, "goal", s, e)); }
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal(new object[] { owner, "goal", 42.5f, ImageState.Approved }, new object[] { image.OwnerId, image.ImageData, image.Value, image.State });
 		Assert.Equal(3, Fetch(image.FileUrl).texture.width);
 		Assert.Empty(Ok<List<Image>>((s, e) => GameServerAPI.DoGetImagesList(5, true, s, e)));
@@ -151,6 +156,8 @@ public class ServerClientTests : GameTest
 	public void ExtrasDisplayNameAndBasicAccount()
 	{
 		Phone("phone1");
+		Assert.Equal(ErrorCodes.USER_NOTALLOWEDACTION, Fails((s, e) => GameServerAPI.DoUserChangeDisplayName("Pelé", s, e)));
+		Assert.Equal(ErrorCodes.UNITY_UNSPECIFIEDERROR, Fails((s, e) => GameServerAPI.DoUserChangeDisplayName("", s, e)));
 		Assert.Equal(0, Ok<JSONNode>((s, e) => GameServerAPI.DoGetExtras(s, e)).Count);
 		Ok((s, e) => GameServerAPI.DoPostExtras("{\"coins\": 5, \"team\": \"Santos\"}", s, e));
 		JSONNode extras = Ok<JSONNode>((s, e) => GameServerAPI.DoGetExtras(s, e));
@@ -163,9 +170,14 @@ public class ServerClientTests : GameTest
 		Ok((s, e) => GameServerAPI.DoUserChangeUsernameAndPassword("pele", "pw10", s, e));
 		Ok((s, e) => GameServerAPI.DoUserChangeDisplayName("Pelé", s, e));
 		Assert.Equal("Pelé", GameServerAPI.myUserDisplayName);
-		Assert.Equal(ErrorCodes.USER_NOTALLOWEDACTION, Fails((s, e) => GameServerAPI.DoBasicCreateUser("pele", "x", s, e)));
 
+		// A random account whose new account is refused keeps its password.
 		Phone("phone2");
+		GameServerAPI api = UnityEngine.Object.FindObjectOfType<GameServerAPI>();
+		string random = api.randomPassword;
+		Assert.Equal(ErrorCodes.USER_NOTALLOWEDACTION, Fails((s, e) => GameServerAPI.DoBasicCreateUser("pele", "x", s, e)));
+		Assert.False(string.IsNullOrEmpty(random));
+		Assert.Equal(random, api.randomPassword);
 		Ok((s, e) => GameServerAPI.DoBasicLogin("pele", "pw10", s, e));
 		Assert.Equal(new object[] { pele, "Pelé" }, new object[] { GameServerAPI.myUserId, GameServerAPI.myUserDisplayName });
 	}

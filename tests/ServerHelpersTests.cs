@@ -55,6 +55,7 @@ public class ServerHelpersTests : GameTest
 		Assert.Equal(code == 0 ? "ok" : code.ToString(), error == null ? "ok" : ((int)error.errorCode).ToString());
 		if (code == 0) Assert.NotNull(node);
 		if (code == (int)ErrorCodes.USER_NOTALLOWEDACTION) Assert.Equal("Not yours", error.message);
+		if (code != 0) Assert.False(string.IsNullOrEmpty(error.message), "an error with no message");
 
 		// The coroutine form sorts the same answers the same way.
 		Player.Load(() => new GameObject("host").AddComponent<Host>());
@@ -69,6 +70,8 @@ public class ServerHelpersTests : GameTest
 	{
 		StartPhone();
 		Until("welcomeText");
+		GameServerAPI.myTeamData = "{\"name\": \"Santos\"}";
+		GameServerAPI.myTeamId = "7";
 		GameObject before = Engine.Roots()[0];
 		JSONNode node;
 		Error error = GameServerHelpers.HasErrorAndParse(Fetch(Address + "/api/Challenge/All?session_token=stale"), out node);
@@ -76,6 +79,7 @@ public class ServerHelpersTests : GameTest
 		Assert.Equal(ErrorCodes.TOKEN_ERROR, error.errorCode);
 		Assert.False(GameServerAPI.IsLoggedIn);
 		Assert.Equal("", PlayerPrefs.GetString("CC_GameServer_Session_Token", ""));
+		Assert.Equal(new object[] { -1, "", "" }, new object[] { GameServerAPI.myUserId, GameServerAPI.myTeamData, GameServerAPI.myTeamId });
 		Player.Step();
 		Assert.True(before == null);
 		Until("welcomeText");	// the reloaded scene makes a new account
@@ -98,6 +102,7 @@ public class ServerHelpersTests : GameTest
 		Assert.Equal(new[] { "reply 1" }, log);
 		Player.Wait(1);
 		Assert.Equal(new[] { "reply 1", "timeout", "late 0" }, log);
+		Assert.Equal(new[] { 1, -1 }, new[] { answered.state, silent.state });
 
 		silent.intermediateCallback(new List<Challenge>());
 		answered.intermediateCallback(new List<Challenge>());
@@ -105,6 +110,27 @@ public class ServerHelpersTests : GameTest
 
 		System.Action plain = () => log.Add("plain");
 		Assert.Same(plain, WorkerAction.TimedOutCallback(plain));
+	}
+
+	[Fact]
+	public void StepRunsEachFrameUntilKilled()
+	{
+		Player.Load(() => { });
+		int calls = 0;
+		WorkerAction.Step(() => { if (++calls == 3) WorkerAction.KillCurrentStep(); });
+		Player.Step(5);
+		Assert.Equal(3, calls);
+	}
+
+	[Fact]
+	public void ConfigThatFailsToLoadIsNotReportedLoaded()
+	{
+		NewPhone();
+		bool loaded = false;
+		Object.FindObjectOfType<GameServerAPI>().serverAddress = echo.Urls.First() + "/?status=500&body=" + WWW.EscapeURL("{\"microRewards\": []}") + "&file=";
+		GameServerAPI.config.DoGetConfigFile(() => loaded = true, null);
+		Player.Wait(2);
+		Assert.False(loaded);
 	}
 
 	[Fact]

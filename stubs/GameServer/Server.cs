@@ -103,8 +103,7 @@ namespace GameServerStandIn
 		public float Float(string name)
 		{
 			float v;
-			if (!float.TryParse(this[name], NumberStyles.Float, CultureInfo.InvariantCulture, out v)
-				&& !float.TryParse(this[name], NumberStyles.Float, CultureInfo.CurrentCulture, out v))
+			if (!float.TryParse(this[name], NumberStyles.Float, CultureInfo.InvariantCulture, out v))
 				throw new Fail(Server.NotAllowed, name + " is not a number.");
 			return v;
 		}

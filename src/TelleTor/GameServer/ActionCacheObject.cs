@@ -78,7 +78,7 @@ namespace TelleTor.GameServer
 				else 
 				{
 					UnityEngine.Debug.LogError("Could not serialize the func param: " + o);
-					UnityEngine.Debug.LogError("func param of type: " + o.GetType());
+					UnityEngine.Debug.LogError("func param of type: " + (o == null ? "null" : o.GetType().ToString()));
 					continue;
 				}
 				json["fParams"].Add(j);

@@ -11,10 +11,9 @@ namespace TelleTor.GameServer
 	public class GameServerCache
 	{
 		/// <summary>
-		/// Static initializer: myUserId is read once, when the class is first used. Later changes
-		/// to it do not change the path.
+		/// Read on each use, so the path follows the user who is logged in now.
 		/// </summary>
-		private static string ChallengeListFileName = UnityEngine.Application.persistentDataPath + "/" + GameServerAPI.myUserId + "_ChallengesList.json";
+		private static string ChallengeListFileName { get { return UnityEngine.Application.persistentDataPath + "/" + GameServerAPI.myUserId + "_ChallengesList.json"; } }
 		/// <summary>
 		/// The json of the cached challenges list.
 		/// Empty if no list has been cached.

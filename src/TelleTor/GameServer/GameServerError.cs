@@ -53,7 +53,7 @@ namespace TelleTor.GameServer
 				}
 				Error error = new Error()
 				{
-					message = web.error,
+					message = "Json error",
 					errorCode = ErrorCodes.UNITY_WEB_ERROR
 				};
 				return (error);

@@ -39,8 +39,8 @@ namespace TelleTor.GameServer.Config
 				if(error_cb != null)
 				{
 					error_cb(new Error() { message = web.error, errorCode = ErrorCodes.UNITY_WEB_ERROR } );
-					yield break;
 				}
+				yield break;
 			}
 			JSONNode json = JSON.Parse(web.text);
 			// The list is replaced on every load, so a re-fetch resets every reward to CanClaim

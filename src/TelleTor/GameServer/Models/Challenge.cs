@@ -61,9 +61,8 @@ namespace TelleTor.GameServer.Models
 			{
 				return null;
 			}
-			// SingleOrDefault throws if more than one fetched challenge involves the same Facebook
-			// id.
-			Challenge c = currentFetchedChallenges.SingleOrDefault(x => x.Player1FacebookId.Equals(fbid) || x.Player2FacebookId.Equals(fbid));
+			// The first fetched challenge that involves this Facebook id.
+			Challenge c = currentFetchedChallenges.FirstOrDefault(x => fbid.Equals(x.Player1FacebookId) || fbid.Equals(x.Player2FacebookId));
 			return c;
 		}
 		
