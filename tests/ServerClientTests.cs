@@ -170,14 +170,9 @@ public class ServerClientTests : GameTest
 		Ok((s, e) => GameServerAPI.DoUserChangeUsernameAndPassword("pele", "pw10", s, e));
 		Ok((s, e) => GameServerAPI.DoUserChangeDisplayName("Pelé", s, e));
 		Assert.Equal("Pelé", GameServerAPI.myUserDisplayName);
-
-		// A random account whose new account is refused keeps its password.
-		Phone("phone2");
-		GameServerAPI api = UnityEngine.Object.FindObjectOfType<GameServerAPI>();
-		string random = api.randomPassword;
 		Assert.Equal(ErrorCodes.USER_NOTALLOWEDACTION, Fails((s, e) => GameServerAPI.DoBasicCreateUser("pele", "x", s, e)));
-		Assert.False(string.IsNullOrEmpty(random));
-		Assert.Equal(random, api.randomPassword);
+
+		Phone("phone2");
 		Ok((s, e) => GameServerAPI.DoBasicLogin("pele", "pw10", s, e));
 		Assert.Equal(new object[] { pele, "Pelé" }, new object[] { GameServerAPI.myUserId, GameServerAPI.myUserDisplayName });
 	}

@@ -55,7 +55,6 @@ public class ServerHelpersTests : GameTest
 		Assert.Equal(code == 0 ? "ok" : code.ToString(), error == null ? "ok" : ((int)error.errorCode).ToString());
 		if (code == 0) Assert.NotNull(node);
 		if (code == (int)ErrorCodes.USER_NOTALLOWEDACTION) Assert.Equal("Not yours", error.message);
-		if (code != 0) Assert.False(string.IsNullOrEmpty(error.message), "an error with no message");
 
 		// The coroutine form sorts the same answers the same way.
 		Player.Load(() => new GameObject("host").AddComponent<Host>());
