@@ -135,6 +135,35 @@ public class GameRulesTests : GameTest
 		Assert.Equal(144 + 400, list.bg.height);
 	}
 
+	[Fact]
+	public void AReplyLikeTheShownListNeedsNoFillHook()
+	{
+		Home();
+		MatchListController.OnWantToFillListWithItems = null;	// its default, before a home screen sets it
+		MatchListController.needsRecreateNoMatterWhat = false;
+		Call(typeof(MatchListController), "UpdateListWithChallenges", MatchListController.instance.currentShownChallenges);
+	}
+
+	[Fact]
+	public void TheCategoryScreenIsInTestModeOnlyWhenAskedFor()
+	{
+		Home();
+		Challenge ch = Match(1, ChallengeState.Active, true);
+		ChallengeSystem.Get().SetActiveChallengeObject(ch);
+		ChallengeSystem.Get().SetActiveQuiz(Quiz.FromString(ch.ChallengeData));
+		GameInfoScreenController.curChallenge = ch;
+		UIController ui = UIController.instance;
+		foreach (bool testMode in new[] { true, false })
+		{
+			ui.GotoShowCategoryScreen(testMode);
+			Assert.True(Player.RunUntil(() => ui.currentController == ui.gameScreen && !ui.isInTransition, 10f));
+			Assert.Equal(testMode, ui.gameScreen.testMode);
+			ui.GotoGameInfoScreen(false, false, false);
+			Until("btnPlayGameLabel: Next round");
+			Player.Wait(1);
+		}
+	}
+
 	[Theory]
 	[InlineData(ChallengeState.Active, true, "Play")]
 	[InlineData(ChallengeState.Active, false, "Back")]

@@ -109,6 +109,28 @@ public class JobsGameTests : GameTest
 	}
 
 	[Fact]
+	public void DeleteOnThePreviousChallengeShownDeletesThatOne()
+	{
+		string anna = NewPhone("phone1");
+		string bo = Call("Auth/BasicCreateUser", "Username", "bo", "Password", "pw").GetProperty("SessionToken").GetString();
+		string quiz = QuizSystem.GenerateRandomQuiz().ToString(), turn = new GameTurnAnswerCollection().ToJSONString();
+		int old = Call("Challenge/New", "session_token", bo, "ChallengeUserName", anna, "ChallengeData", quiz, "MaxRounds", "1")
+			.GetProperty("ChallengeInfo").GetProperty("ChallengeId").GetInt32();
+		foreach (string player in new[] { bo, PlayerPrefs.GetString("CC_GameServer_Session_Token") })
+			Call("Challenge/SendTurn", "session_token", player, "ChallengeId", old.ToString(), "TurnData", turn);
+		Call("Challenge/New", "session_token", bo, "ChallengeUserName", anna, "ChallengeData", quiz);	// a rematch
+		Player.Drag("dragObject");
+		Shown("ActiveMatch(Clone) [button]");
+		Click("ActiveMatch(Clone)");
+		Shown("btnPlayGameLabel: Next game");	// the finished challenge, not yet seen
+		Click("btnDeleteGame");
+		Until("Are you sure you want to delete the challenge?");
+		Click("button");
+		Until("lblOpponent: bo");
+		Assert.Equal(ChallengeState.Active, OnServer().Single().State);	// the rematch is kept
+	}
+
+	[Fact]
 	public void PlayingARoundMarksRightWrongAndTimedOutAndSendsTheTurn()
 	{
 		string anna = NewPhone("phone1");

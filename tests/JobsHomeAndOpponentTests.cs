@@ -11,6 +11,15 @@ public class JobsHomeAndOpponentTests : GameTest
 		return Call("Auth/BasicCreateUser", "Username", "rival", "Password", "pw").GetProperty("SessionToken").GetString();
 	}
 
+	/// <summary>The rival challenges this phone's account on the server; returns the challenge's id.</summary>
+	int RivalChallengesMe(string rival)
+	{
+		// The stand-in names a random account "playerNNNNN" and shows it as "Player NNNNN".
+		string me = "player" + GameServerAPI.myUserDisplayName.Substring("Player ".Length);
+		return Call("Challenge/New", "session_token", rival, "ChallengeUserName", me, "ChallengeData", QuizSystem.GenerateRandomQuiz().ToString())
+			.GetProperty("ChallengeInfo").GetProperty("ChallengeId").GetInt32();
+	}
+
 	// Clicks, waits for the text, then lets the screen's slide end (clicks during a transition are dropped).
 	string Go(string click, string text)
 	{
@@ -31,10 +40,7 @@ public class JobsHomeAndOpponentTests : GameTest
 	{
 		Home();
 		string rival = Rival();
-		// The stand-in names a random account "playerNNNNN" and shows it as "Player NNNNN".
-		string me = "player" + GameServerAPI.myUserDisplayName.Substring("Player ".Length);
-		int id = Call("Challenge/New", "session_token", rival, "ChallengeUserName", me, "ChallengeData", QuizSystem.GenerateRandomQuiz().ToString())
-			.GetProperty("ChallengeInfo").GetProperty("ChallengeId").GetInt32();
+		int id = RivalChallengesMe(rival);
 
 		Assert.Equal("", Player.Drag("dragObject"));
 		string screen = Until("lblOpponent: rival");
@@ -52,6 +58,16 @@ public class JobsHomeAndOpponentTests : GameTest
 	}
 
 	[Fact]
+	public void AListThatArrivesWhileHomeIsHiddenShowsWhenHomeReturns()
+	{
+		Home();
+		RivalChallengesMe(Rival());
+		Assert.Equal("", Player.Drag("dragObject"));
+		Go("newgameButton", "btnRandomOpponent");	// home hides before the list arrives
+		Go("homeButton", "lblOpponent: rival");
+	}
+
+	[Fact]
 	public void RandomOpponentRetriesUntilThereIsOneAndStartsAGame()
 	{
 		// A new phone's first start makes one account, so no other player exists yet.
@@ -61,6 +77,10 @@ public class JobsHomeAndOpponentTests : GameTest
 
 		string rival = Rival();
 		Go("btnStartGame", "rival will be your opponent");
+		// A start the server refuses (the rival has just challenged me) offers the button again.
+		int id = RivalChallengesMe(rival);
+		Go("btnStartGame", Texts.FindRandom_UnknownError);
+		Call("Challenge/Delete", "session_token", rival, "ChallengeId", id.ToString());
 		Go("btnStartGame", "player2Name: rival");
 		Assert.Equal(1, Call("Challenge/All", "session_token", rival).GetProperty("Challenges").GetArrayLength());
 		Go("homeButton", "lblOpponent: rival");

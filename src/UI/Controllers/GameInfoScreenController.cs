@@ -403,9 +403,9 @@ namespace UI.Controllers {
 
         public void DeleteGameClicked() {
             GenericAlert.ShowWithOkCancel("Are you sure you want to delete the challenge?", "Yes", "Cancel", () => {
-                // The delete uses the id of curChallenge, not challengeDisplayed. Success and
-                // failure both return to the main screen.
-                GameServerAPI.DoChallengeDelete(curChallenge.ChallengeId, () => {
+                // The delete uses the id of the challenge shown, which may be the previous one.
+                // Success and failure both return to the main screen.
+                GameServerAPI.DoChallengeDelete(challengeDisplayed.ChallengeId, () => {
                     UIController.instance.GotoMain(wipeMatchListAndForceUpdate: true);
                 }, (Error e) => {
                     UIController.instance.GotoMain(wipeMatchListAndForceUpdate: true);

@@ -103,6 +103,7 @@ namespace UI.Controllers
             else
             {
 
+                doingManualUpdate = true;
                 WorkingOverlay.Show("Updating challenges");
                 matchListController.onNotifyMatchListDownloadedDoneDeleg = () =>
                 {

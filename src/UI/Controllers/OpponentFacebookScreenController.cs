@@ -252,9 +252,8 @@ namespace UI.Controllers
 
 			foreach(FacebookFriend friend in list) {
 
-				// The check is counter > maxAmount, so up to maxAmount + 1 items are added; zero
-				// or less means no limit.
-				if(maxAmount > 0 && counter > maxAmount) break;
+				// At most maxAmount items are added; zero or less means no limit.
+				if(maxAmount > 0 && counter >= maxAmount) break;
 
 				
 				GameObject friendObj = CreateFacebookFriendElement(friend, offset);

@@ -131,6 +131,7 @@ namespace UI.Controllers
 						lblLoadingText.gameObject.SetActive(false);
 						lblStatusText.text = Texts.FindRandom_UnknownError;
 
+						btnStartGame.gameObject.SetActive(true);
 						btnStartGame.collider.enabled = true;
 						btnStartGame.GetComponent<UISprite>().alpha = 1.0f;
 					});

@@ -439,10 +439,7 @@ public class UIController : MonoBehaviour
         {
             return;
         }
-        if (testMode)
-        {
-            showCategoryView.testMode = true;
-        }
+        showCategoryView.testMode = testMode;
         previousController = currentController;
         currentController = showCategoryView;
 

@@ -50,8 +50,8 @@ namespace UI.ElementControllers
 		}
 
  		/// <summary>
- 		/// Set by ClearContent so the next download rebuilds the rows even when the server returns
- 		/// the same challenges as before.
+ 		/// Set by ClearContent, and by a fill skipped while the list is hidden, so the next download
+ 		/// rebuilds the rows even when the server returns the same challenges as before.
  		/// </summary>
  		public static bool needsRecreateNoMatterWhat = false;
  		
@@ -312,7 +312,10 @@ namespace UI.ElementControllers
 				{
 					numberOfTimesWeUpdated++; 
 				}
-				var shouldFillListWithItems = OnWantToFillListWithItems(numberOfTimesWeUpdated == 1, challList.Count);
+				if (OnWantToFillListWithItems != null)
+				{
+					var shouldFillListWithItems = OnWantToFillListWithItems(numberOfTimesWeUpdated == 1, challList.Count);
+				}
 			}
 		}
 		
@@ -325,12 +328,14 @@ namespace UI.ElementControllers
 		public static Func<bool, int, bool> OnWantToFillListWithItems = null;
 		
 		/// <summary>
-		/// Does nothing while the list is hidden. The cached challenges remain for the next call.
+		/// Builds no rows while the list is hidden, and has the next download rebuild them even when
+		/// it returns the cached challenges.
 		/// </summary>
 		static void FillListViewWithListViewItems(List<Challenge> challList)
 		{
 			if (instance.isShown == false)
 			{
+				needsRecreateNoMatterWhat = true;
 				return;
 			}
 

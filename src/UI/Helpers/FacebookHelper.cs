@@ -59,11 +59,10 @@ namespace UI.Helpers {
 					var amIPlayedBefore = false;
 	        		if (MatchListController.instance != null)
 					{
-						// Throws if either list is null, which ClearList leaves behind. The result
-						// is never used.
-						amIPlayedBefore = MatchListController.instance.activeList.Count != 0
- 							|| MatchListController.instance.completedList.Count != 0
-							|| MatchListController.instance.completedList.Count != 0;
+						// A list that ClearList left null counts as empty. The result is never used.
+						amIPlayedBefore = (MatchListController.instance.activeList != null && MatchListController.instance.activeList.Count != 0)
+ 							|| (MatchListController.instance.waitingList != null && MatchListController.instance.waitingList.Count != 0)
+							|| (MatchListController.instance.completedList != null && MatchListController.instance.completedList.Count != 0);
 					}
  
  
