@@ -188,6 +188,63 @@ public class GameRulesTests : GameTest
 			UIController.instance.gameInfoScreen.GetComponentsInChildren<GameInfoRoundElement>().Select(r => r.GetComponent<UISprite>().alpha));
 	}
 
+	static UIAnimation Tween(string name)
+	{
+		UIAnimation anim = new GameObject(name).AddComponent<UIAnimation>();
+		anim.name = name;
+		foreach (float t in new[] { 0f, 1f })
+			anim.definedKeys.Add(new UIAnimationKey_Transform { t = t, _alpha = t, alpha = true, ease = EaseType.EaseLinear });
+		anim.PlayFromStart(null, null);
+		return anim;
+	}
+
+	[Fact]
+	public void AGroupKeepsOneAnimationANameAlsoWhenOneIsAddedWhileStepping()
+	{
+		StartPhone();
+		UIAnimationGroup group = new GameObject("group").AddComponent<UIAnimationGroup>();
+		UIAnimation first = Tween("fade"), second = Tween("fade");
+		HashSet<string> stepped = new HashSet<string>();
+		first.targetDelegate = (t, a) => { stepped.Add("first"); group.AddAnimation(second); };	// replaces itself
+		second.targetDelegate = (t, a) => stepped.Add("second");
+		group.AddAnimation(first);
+		group.Activate();
+		Player.Wait(0.25f);
+		group.StepAndApply();
+		stepped.Clear();
+		group.StepAndApply();
+		Assert.Equal(new[] { "second" }, stepped);
+	}
+
+	[Fact]
+	public void AnAnimationNeedsTwoKeysAndItsAlphaKeysInterpolateForADelegate()
+	{
+		StartPhone();
+		UIAnimation anim = new GameObject("anim").AddComponent<UIAnimation>();
+		anim.Alpha(0f);
+		anim.EndDefine();	// no keys: undefined, so a step does nothing
+		Assert.True(anim.StepAndApply());
+
+		anim.Alpha(0f);
+		anim.ease = EaseType.EaseLinear;
+		anim.InsertKey_Alpha(0f, 0.2f, EaseType.EaseLinear);
+		anim.InsertKey_Alpha(1f, 1f, EaseType.EaseLinear);
+		anim.EndDefine();
+		anim.PlayFromStart(null, null);
+		Player.Wait(0.25f);
+		float alpha = -1f;
+		anim.StepAndApplyWithDelegateAsTarget(a => alpha = a);
+		Assert.Equal(0.4f, alpha, 3);
+	}
+
+	[Fact]
+	public void ScreenFadesLeaveNoFinishedTweensBehind()
+	{
+		Home();
+		Player.Wait(1);
+		Assert.Empty(GameObject.Find("!StaticAnimations").GetComponents<UIAnimation>());
+	}
+
 	[Fact]
 	public void AnAnimationInterpolatesBetweenTheKeysAroundItsTime()
 	{

@@ -103,6 +103,8 @@ namespace UI
 			{
 				foreach (UIAnimation a in this._list2add)
 				{
+					// The same replacement by name as AddAnimation.
+					this._list.RemoveAll(aa => aa.name == a.name);
 					this._list.Add(a);
 				}
 				this._list2add.Clear();

@@ -323,7 +323,7 @@ namespace UI
         public void EndDefine()
         {
             animate = true;
-            if (keys.Count < 2 && definedKeys.Count < 0)
+            if (keys.Count < 2 && definedKeys.Count < 2)
             {
                 // not enough keys
                 isDefined = false;
@@ -697,7 +697,7 @@ namespace UI
 
             if (bb is UIAnimationKey_Alpha)
             {
-                float val = (bb as UIAnimationKey_Alpha).val0;
+                float val = Mathf.Lerp((bb as UIAnimationKey_Alpha).val0, (ee as UIAnimationKey_Alpha).val0, Eases.GetEase(atcut, ee.ease));
 
                 deleg(val);
             }
@@ -909,6 +909,7 @@ namespace UI
             a.t = t;
             a.ease = ease;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_PositionAndAlpha(float t, Vector2 pos, float alpha, EaseType ease)
@@ -959,6 +960,7 @@ namespace UI
             a.t = t;
             a.ease = ease;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_RotationX(float t, float radians, EaseType ease)
@@ -1008,6 +1010,7 @@ namespace UI
             a.ease = ease;
             a.axis = 1;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_RotationZ(float t, float radians, EaseType ease)
@@ -1057,6 +1060,7 @@ namespace UI
             a.ease = ease;
             a.axis = 3;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_RotationY(float t, float radians, EaseType ease)
@@ -1106,6 +1110,7 @@ namespace UI
             a.ease = ease;
             a.axis = 2;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_RotationScale(float t, float radians, float s, EaseType ease)
@@ -1156,6 +1161,7 @@ namespace UI
             a.t = t;
             a.ease = ease;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_RotationScaleAlpha(float t, float radians, float s, float a, EaseType ease)
@@ -1207,6 +1213,7 @@ namespace UI
             aa.t = t;
             aa.ease = ease;
             keys.Add(aa);
+            lastTimeKeywasAdded = t;
         }
 
 
@@ -1257,6 +1264,7 @@ namespace UI
             a.t = t;
             a.ease = ease;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_Scale(float t, float scale, EaseType ease)
@@ -1306,6 +1314,7 @@ namespace UI
             a.t = t;
             a.ease = ease;
             keys.Add(a);
+            lastTimeKeywasAdded = t;
         }
 
         public void InsertKey_ScaleAlpha(float t, float scale, float a, EaseType ease)
@@ -1356,6 +1365,7 @@ namespace UI
             aa.t = t;
             aa.ease = ease;
             keys.Add(aa);
+            lastTimeKeywasAdded = t;
         }
     }
 
@@ -1519,8 +1529,8 @@ namespace UI
 
         /// <summary>
         /// One shared GameObject hosts all of these tweens. It is created on first use, and each
-        /// call adds a new UIAnimation component to it. stepFunc receives the interpolated values
-        /// instead of a GameObject being changed.
+        /// call adds a new UIAnimation component to it, destroyed once the tween is done. stepFunc
+        /// receives the interpolated values instead of a GameObject being changed.
         /// </summary>
         public static void BasicAnimation(float duration, float valBegin, float valEnd, EaseType ease, System.Action<float, float> stepFunc, System.Action onDoneDelegate)
         {
@@ -1550,7 +1560,11 @@ namespace UI
             // Dropping the cached array makes the next Update fetch the components again, so the
             // new component is stepped.
             staticAnimationControl._animations = null;
-            aa.PlayFromStart(null, onDoneDelegate);
+            aa.PlayFromStart(null, () =>
+            {
+                Destroy(aa);
+                if (onDoneDelegate != null) onDoneDelegate();
+            });
         }
     }
 
