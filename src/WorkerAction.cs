@@ -99,7 +99,7 @@ public class WorkerAction : MonoBehaviour
 		{
 			if (!act.kill)
 			{
-				if ((act.type == 0))
+				if (act.type == 0)
 				{
 					
 					act.delay = act.delay - delta;
@@ -162,27 +162,27 @@ public class WorkerAction : MonoBehaviour
 	{
 		if (instance == null)
 		{
-			GameObject prefab = null;
+			GameObject worker = null;
 			
 			if (!Application.isPlaying)
 			{
-				prefab = GameObject.Find("Worker");
+				worker = GameObject.Find("Worker");
 				
 			}
 
-            if (prefab == null)
+            if (worker == null)
             {
-                prefab = new GameObject("Worker");
+                worker = new GameObject("Worker");
             }
             
-            WorkerAction wrkAct = prefab.GetComponent<WorkerAction>();
+            WorkerAction wrkAct = worker.GetComponent<WorkerAction>();
             
-            if ((wrkAct) != null)
+            if (wrkAct != null)
 			{
 				instance = wrkAct;
 				return;
 			}
-			instance = prefab.AddComponent<WorkerAction>();
+			instance = worker.AddComponent<WorkerAction>();
 		}
 	}
 	
@@ -239,7 +239,7 @@ public class WorkerAction : MonoBehaviour
         act.state = 0;
         act.type = 3;
 		
-        DefaultInputAction < List<Challenge>> cb = new DefaultInputAction<List<Challenge>>((List<Challenge> challList) => 
+        DefaultInputAction<List<Challenge>> cb = challList => 
         {
             if (act.state == -1)
             {
@@ -254,7 +254,7 @@ public class WorkerAction : MonoBehaviour
             {
                 UnityEngine.Debug.LogError("unknown state : " + act.state);
             }
-        });
+        };
         act.intermediateCallback = cb;
         return cb;
     }
@@ -286,7 +286,7 @@ public class WorkerAction : MonoBehaviour
         act.state = 0;
         act.type = 3;
 
-        DefaultInputAction<List<Challenge>> cb = new DefaultInputAction<List<Challenge>>((List<Challenge> challList) => 
+        DefaultInputAction<List<Challenge>> cb = challList => 
         {
             if (act.state == -1)
             {
@@ -300,7 +300,7 @@ public class WorkerAction : MonoBehaviour
             {
                 UnityEngine.Debug.LogError("unknown state : " + act.state);
             }
-        });
+        };
         act.intermediateCallback = cb;
 		
         return act;
@@ -313,25 +313,25 @@ public class WorkerAction : MonoBehaviour
 
     static Action AddAction(int type, float t, int frames, System.Action a)
     {
-        Action b = new Action();
-        b.cb = a;
-        b.delay = t;
-        b.type = type;
+        Action action = new Action();
+        action.cb = a;
+        action.delay = t;
+        action.type = type;
         // Stored as an absolute frame: with frameCount 100 and frames 3, the action runs on frame
         // 103.
-        b.frames = Time.frameCount + frames;
-        b.kill = false;
+        action.frames = Time.frameCount + frames;
+        action.kill = false;
 
         // Adding from inside Update's loop would change the list while it is being enumerated, so
         // those actions wait in toBeAdded.
         if (!instance.processing)
         {
-            instance.actions.Add(b);
+            instance.actions.Add(action);
         }
         else
         {
-            instance.toBeAdded.Add(b);
+            instance.toBeAdded.Add(action);
         }
-        return b;
+        return action;
     }
 }

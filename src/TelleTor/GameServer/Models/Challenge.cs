@@ -62,8 +62,7 @@ namespace TelleTor.GameServer.Models
 				return null;
 			}
 			// The first fetched challenge that involves this Facebook id.
-			Challenge c = currentFetchedChallenges.FirstOrDefault(x => fbid.Equals(x.Player1FacebookId) || fbid.Equals(x.Player2FacebookId));
-			return c;
+			return currentFetchedChallenges.FirstOrDefault(x => fbid.Equals(x.Player1FacebookId) || fbid.Equals(x.Player2FacebookId));
 		}
 		
 		public override bool Equals (object obj)
@@ -113,7 +112,7 @@ namespace TelleTor.GameServer.Models
 			int index = 0;
 			foreach(ChallengeTurn turn in Turns)
 			{
-				GameTurnAnswerCollection lastTurnData = GameTurnAnswerCollection.FromJSONString(turn.TurnData);
+				GameTurnAnswerCollection.FromJSONString(turn.TurnData);
 				index++;
 			}
 			return index;
