@@ -83,8 +83,8 @@ namespace UI
 				{
 					// Each side takes its transform's local position when tf is set, else the
 					// stored vector; either side may use either source.
-					Vector3 pos = Vector3.Lerp(this.tf != null ? this.tf.localPosition : this._pos, end.tf != null ? end.tf.localPosition : end._pos, t);
-					targ.gameObject.transform.localPosition = pos;
+					Vector3 newPos = Vector3.Lerp(this.tf != null ? this.tf.localPosition : this._pos, end.tf != null ? end.tf.localPosition : end._pos, t);
+					targ.gameObject.transform.localPosition = newPos;
 				}
 				if (rot)
 				{
@@ -92,21 +92,21 @@ namespace UI
 					// key must have one too.
 					if (this.tf != null)
 					{
-						Quaternion rot = Quaternion.Lerp(this.tf.localRotation, end.tf.localRotation, t);					
-						targ.gameObject.transform.localRotation = rot;
+						Quaternion newRot = Quaternion.Lerp(this.tf.localRotation, end.tf.localRotation, t);					
+						targ.gameObject.transform.localRotation = newRot;
 					}
 					else
 					{
 						// Euler lerp goes the long way between angles such as 350 and 10, turning
 						// through 340 degrees rather than 20.
-						Vector3 rot = Vector3.Lerp(this._rot, end._rot, t);					
-						targ.gameObject.transform.localEulerAngles = rot;
+						Vector3 newRot = Vector3.Lerp(this._rot, end._rot, t);					
+						targ.gameObject.transform.localEulerAngles = newRot;
 					}
 				}
 				if (sca)
 				{
-					Vector3 sca = Vector3.Lerp(this.tf != null ? this.tf.localScale : this._sca, end.tf != null ? end.tf.localScale : end._sca, t);
-					targ.gameObject.transform.localScale = sca;
+					Vector3 newSca = Vector3.Lerp(this.tf != null ? this.tf.localScale : this._sca, end.tf != null ? end.tf.localScale : end._sca, t);
+					targ.gameObject.transform.localScale = newSca;
 				}
 			}
 			if (this.alpha)
@@ -505,7 +505,6 @@ namespace UI
 			}
 
 			t = Eases.GetEase(t, end.ease);
-			float alpha = Mathf.Lerp(this.val0, end.val0, t);
 		}
 	}
 

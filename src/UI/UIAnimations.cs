@@ -148,10 +148,8 @@ namespace UI
             cb = null;
 
             absTime = 0.0f;
-            float timeN = 0.0f;
-
-            absTimeNormalized = timeN;
-            ApplyGame(timeN);
+            absTimeNormalized = 0.0f;
+            ApplyGame(0.0f);
         }
 
         public void PlayFromStartWithNewTarget(GameObject newTarget, Action cbBegin, Action cbDone)
@@ -506,8 +504,6 @@ namespace UI
                 return true;
             }
 
-            bool returning = false;
-
             float timeNow = Time.time - beginTime;
 
             if (timeNow < delay)
@@ -634,7 +630,7 @@ namespace UI
                 return true;
             }
 
-            return returning;
+            return false;
         }
 
         public bool StepAndApplyWithDelegateAsTarget(Action<float> deleg)
@@ -648,8 +644,6 @@ namespace UI
             {
                 return true;
             }
-
-            bool returning = false;
 
             float timeNow = Time.time - beginTime;
 
@@ -728,7 +722,7 @@ namespace UI
                 return true;
             }
 
-            return returning;
+            return false;
         }
 
         /// <summary>
@@ -749,24 +743,24 @@ namespace UI
                 Debug.LogError("Error T is greater than ZERO");
             }
 
-            int throughKeys = GetKeyCount();
+            int keyCount = GetKeyCount();
 
-            if (throughKeys == 0)
+            if (keyCount == 0)
             {
                 // With no keys at all there is nothing to interpolate, so every step, prepare or
                 // edit-mode seek on an empty animation throws here.
-                throw new Exception("Has no keys (" + throughKeys + ")");
+                throw new Exception("Has no keys (" + keyCount + ")");
             }
 
-            if (throughKeys == 1)
+            if (keyCount == 1)
             {
                 beginidx = 0;
                 endidx = 0;
             }
 
-            for (int i = 0; i < throughKeys; i++)
+            for (int i = 0; i < keyCount; i++)
             {
-                if (i < throughKeys - 1)
+                if (i < keyCount - 1)
                 {
                     if (t >= GetKey(i).t && t < GetKey(i + 1).t)
                     {
@@ -777,8 +771,8 @@ namespace UI
                 }
                 else
                 {
-                    beginidx = (throughKeys - 1);
-                    endidx = (throughKeys - 1);
+                    beginidx = (keyCount - 1);
+                    endidx = (keyCount - 1);
                     break;
                 }
             }
