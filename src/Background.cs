@@ -52,7 +52,7 @@ public class Background : MonoBehaviour {
 		
 		// The screen counts as 3:4 when the aspect ratios differ by at most 0.001, e.g. 768x1024
 		// gives 0.75.
-		float r1 = (float)Screen.width/(float) Screen.height;
+		float r1 = (float)Screen.width/Screen.height;
 		float r2 = 3.0f/4.0f;//width/height
 		float r = Mathf.Abs(Mathf.Max(r1,r2) - Mathf.Min(r1,r2));
 		if(r<=0.001f){

@@ -8,6 +8,6 @@ public class CameraHelper : MonoBehaviour
 {
 	public void PrepareToFixAspect()
 	{
-		GetComponent<Camera>().aspect = (float)Screen.width / (float)Screen.height;
+		GetComponent<Camera>().aspect = (float)Screen.width / Screen.height;
 	}
 }

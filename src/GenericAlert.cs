@@ -131,9 +131,9 @@ public class GenericAlert : AlertBase
 		bg.height= 556;
 		button2.buttonLabel.text = string.Empty + button2Label;
 		button2.gameObject.SetActive(true);
-		Vector3  cofPosition = container.transform.localPosition;
-		cofPosition.y = 70;
-		container.transform.localPosition = cofPosition;
+		Vector3  containerPosition = container.transform.localPosition;
+		containerPosition.y = 70;
+		container.transform.localPosition = containerPosition;
 
 	}
 

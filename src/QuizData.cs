@@ -221,7 +221,6 @@ public class Quiz {
 	}
 	
 	public static Quiz FromString(string json) {
-		Quiz newQuiz;
 		var map = MiniJSON.jsonDecode(json) as Hashtable;
 		if (map == null) {
 			Debug.LogError("Error trying to decode : " + json + "<-end of data error code/msg=" + MiniJSON.getLastErrorSnippet()); 
@@ -236,8 +235,7 @@ public class Quiz {
 			Debug.LogError("Error map is null!! FUUUUUUUU PANIC");
 		}
 		
-		newQuiz = FromMap(map);
-		return newQuiz;
+		return FromMap(map);
 	}
 	
 

@@ -41,7 +41,6 @@ public class QuizSystem : MonoBehaviour {
 	}
 	
 	public Quiz GenerateNewQuiz() {
-		var newQuiz = new Quiz();	
-		return newQuiz;				
+		return new Quiz();
 	}
 }

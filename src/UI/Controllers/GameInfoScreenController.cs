@@ -118,7 +118,7 @@ namespace UI.Controllers {
             curQuiz = Quiz.FromString(challengeDisplayed.ChallengeData);
 
             // This is the last round both players have reached. Rounds with a higher index are
-            // drawn dimmed at 185, e.g. max turns 3 and 1 leave rounds 0 and 1 bright.
+            // drawn dimmed (alpha 0.333), e.g. max turns 3 and 1 leave rounds 0 and 1 bright.
             int lastAvailableRoundIndex = Mathf.Min(challengeDisplayed.Player1MaxTurn, challengeDisplayed.Player2MaxTurn);
 
             int roundIndex = challengeDisplayed.GetChallengeRoundIndex();
@@ -164,18 +164,18 @@ namespace UI.Controllers {
             // A challenge always has six rounds, drawn whether or not they have been played.
             for(int i = 0 ;i < 6; i++) {
                 bool takenFromPool = false;
-                GameObject gameObject = CreateRoundInfoItem(i,out takenFromPool);
+                GameObject roundItem = CreateRoundInfoItem(i,out takenFromPool);
 
                 if(!takenFromPool) {
-                    gameObject.transform.parent = roundInfoStartPosition;
+                    roundItem.transform.parent = roundInfoStartPosition;
 
                 }
 
                 // Rows stack downward 92 units apart, so row 5 sits at y = -460.
-                gameObject.transform.localPosition = Vector3.zero + new Vector3(0,-92 * i,0);
-                gameObject.transform.localScale = Vector3.one;
-                gameObject.gameObject.SetActive(true);
-                GameInfoRoundElement el = gameObject.GetComponent<GameInfoRoundElement>();
+                roundItem.transform.localPosition = Vector3.zero + new Vector3(0,-92 * i,0);
+                roundItem.transform.localScale = Vector3.one;
+                roundItem.SetActive(true);
+                GameInfoRoundElement el = roundItem.GetComponent<GameInfoRoundElement>();
                 listRounds.Add(el);
 
                 // Every answer slot starts as unknown. The turn loop below only overwrites slots
@@ -189,7 +189,7 @@ namespace UI.Controllers {
 
                 // Each round has three questions, so its first question is at index i * 3, e.g.
                 // round 4 (i = 3) reads question 9.
-                QuizQuestion qq = curQuiz.GetQuestionByIndex(i * 3);
+                QuizQuestion qq = curQuiz.GetQuestionByIndex(i * ChallengeSystem.numQuestionsPerTurnPerRound);
                 // World Cup questions show "World Cup" followed by the subcategory; all other
                 // categories show only the subcategory.
                 string cat = qq.category.Trim().Equals("World Cup") ? qq.category + " " + qq.subcategory : qq.subcategory;
@@ -323,19 +323,19 @@ namespace UI.Controllers {
                 ChallengeSystem.SetIJustSawTheLastResultsOfAChallenge(challengeDisplayed);
             }
 
-            var opponentUserId = string.Empty;
+            var opponentUserName = string.Empty;
             // The opponent is whichever player we are not, and is passed to the rematch by user
             // name.
             if(challengeDisplayed.YourPlayerNumber == 1) {
-                opponentUserId = challengeDisplayed.Player2UserName;
+                opponentUserName = challengeDisplayed.Player2UserName;
             } else {
-                opponentUserId = challengeDisplayed.Player1UserName;
+                opponentUserName = challengeDisplayed.Player1UserName;
 
             }
-            Rematch(opponentUserId);
+            Rematch(opponentUserName);
         }
 
-        void Rematch(string uid) {
+        void Rematch(string userName) {
             // The working flag blocks a second rematch request until the first one calls back.
             // Both callbacks clear it.
             if(working) {
@@ -344,7 +344,7 @@ namespace UI.Controllers {
             }
             working = true;
 
-            NewGameBaseController.DoStartNewGame(uid,() => {
+            NewGameBaseController.DoStartNewGame(userName,() => {
                 working = false;
 
                 // The screen goes blank first, so this same screen can be reopened and rebuilt for

@@ -95,7 +95,7 @@ namespace UI.Controllers {
                 return;
             }
             // One turn holds at most three answers.
-            if(answers.Count >= 3) {
+            if(answers.Count >= ChallengeSystem.numQuestionsPerTurnPerRound) {
                 Debug.LogError("Error you cannot click answer anymore : you answered allready 3 times.");
                 return;
             }
@@ -113,8 +113,7 @@ namespace UI.Controllers {
             // numQuestionsPerTurnPerRound at 3, turn 2 and local question 1 give index 7.
             int totalQuestionIndex = myTurnNextIndex * ChallengeSystem.numQuestionsPerTurnPerRound + localQuestionIndex;
 
-            QuizQuestion question = null;
-            question = ChallengeSystem.Get().activeQuiz.GetQuestionByIndex(totalQuestionIndex,testMode);
+            QuizQuestion question = ChallengeSystem.Get().activeQuiz.GetQuestionByIndex(totalQuestionIndex,testMode);
 
             GameTurnAnswers answer = new GameTurnAnswers();
             answer.roundIndex = myTurnNextIndex;
@@ -423,12 +422,12 @@ namespace UI.Controllers {
                 // own repeatable set of years. OnActivating sets the base seed from the quiz.
                 UnityEngine.Random.seed = activeSeed;//so that the random years are deterministic for all players
 
-                List<int> tryForward = new List<int>();
+                List<int> years = new List<int>();
 
                 // The attempt cap stops the loop when the range cannot give three distinct wrong
                 // years.
                 int safety = 0;
-                while(tryForward.Count < 3) {
+                while(years.Count < 3) {
                     if(safety > 10000) {
                         Debug.LogError("Eh we goofed");
 
@@ -441,19 +440,19 @@ namespace UI.Controllers {
                     }
                     safety++;
 
-                    int answerYears;
+                    int year;
 
                     if(question.IsWorldCup()) {
                         // World Cup questions draw only from years listed in
                         // availableWorldCupYears within the bounds.
                         var validYears = TimeSoccerQuizData.availableWorldCupYears.Where(x => x >= question.yearBegin && x <= question.yearEnd).ToArray();
 
-                        answerYears = validYears[UnityEngine.Random.Range(0, validYears.Length)];
+                        year = validYears[UnityEngine.Random.Range(0, validYears.Length)];
 
                     } else {
                         // The integer overload of Random.Range excludes its maximum, so yearEnd
                         // itself is never drawn here.
-                        answerYears = UnityEngine.Random.Range(question.yearBegin, question.yearEnd);
+                        year = UnityEngine.Random.Range(question.yearBegin, question.yearEnd);
 
                     }
 
@@ -462,11 +461,11 @@ namespace UI.Controllers {
 
                     // A year is rejected if it equals the right answer or was already drawn, so
                     // the four buttons are always distinct.
-                    if(answerYears.ToString().Equals(question.rightAnswer)) {
+                    if(year.ToString().Equals(question.rightAnswer)) {
                         valid = false;
                     } else {
-                        foreach(var y in tryForward) {
-                            if(y == answerYears) {
+                        foreach(var y in years) {
+                            if(y == year) {
                                 valid = false;
                                 break;
                             }
@@ -474,12 +473,12 @@ namespace UI.Controllers {
                     }
 
                     if(valid) {
-                        tryForward.Add(answerYears);
+                        years.Add(year);
                     }
                 }
                 // The right answer is added last, so rightAnswer must parse as an integer in year
                 // mode.
-                tryForward.Add(int.Parse(question.rightAnswer));
+                years.Add(int.Parse(question.rightAnswer));
 
                 var oldSeed = UnityEngine.Random.seed;
 
@@ -488,7 +487,7 @@ namespace UI.Controllers {
                 // The shuffle runs under a seed tied to the question, and the previous seed is
                 // restored afterwards.
                 UnityEngine.Random.seed = tempSeed;
-                buttonNumbers = tryForward.ToArray();
+                buttonNumbers = years.ToArray();
 
 
                 buttonNumbers.Shuffle();
@@ -564,7 +563,6 @@ namespace UI.Controllers {
 
         void BeginQuestion() {
             answerEnabled = false;
-            int myTurnNextIndex = ChallengeSystem.Get().activeChallenge.MyNextTurn;
             int localQuestionIndex = ChallengeSystem.Get().localQuestionIndex;
 
             string[] texts = new string[4];

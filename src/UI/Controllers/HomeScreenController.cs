@@ -214,9 +214,9 @@ namespace UI.Controllers
 
             // An empty previous view name means no screen was shown before, so the background
             // animation and blur reset are skipped.
-            var smallerLaterProbably = UIController.instance.previousViewName != string.Empty;
+            var hasPreviousView = UIController.instance.previousViewName != string.Empty;
 
-            if (smallerLaterProbably)
+            if (hasPreviousView)
             {
                 if (Background.instance != null)
                 {
@@ -273,7 +273,6 @@ namespace UI.Controllers
         {
             // Starts an immediate fetch, then a new fiber that first fetches after 15 seconds; an
             // older fiber is replaced, not kept.
-            var time = Time.time;
             MatchListController.GetList();
 
             fiberCheckForNewResults = new Fiber(CheckForNewResults());

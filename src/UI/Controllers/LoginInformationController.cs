@@ -40,8 +40,8 @@ namespace UI.Controllers
         private void UpdateSoundsButtonLabel()
         {
             // A missing pref counts as sounds on, so only a stored 0 shows "Turn on sounds".
-            var doIt = (PlayerPrefs.GetInt("SoundsOn", 1) == 0) == true ? false : true;
-            soundsButtonLabel.text = doIt == true ? "Turn off sounds" : "Turn on sounds";
+            var soundsOn = (PlayerPrefs.GetInt("SoundsOn", 1) == 0) == true ? false : true;
+            soundsButtonLabel.text = soundsOn == true ? "Turn off sounds" : "Turn on sounds";
         }
 
         public void GotoChangePassword()
