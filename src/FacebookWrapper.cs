@@ -203,9 +203,9 @@ public class FacebookWrapper : MonoBehaviour
 			List<FacebookFriend> friends = new List<FacebookFriend>();
 			// Only the first page in "data" is read, and paging links in the response are not
 			// followed.
-			foreach (JSONNode component in json["data"].AsArray)
+			foreach (JSONNode friendJson in json["data"].AsArray)
 			{
-				friends.Add(FacebookFriend.FromJson(component));
+				friends.Add(FacebookFriend.FromJson(friendJson));
 			}
 
 			// Ordinal sort by name, and a friend with a null name would throw here.
@@ -230,13 +230,13 @@ public class FacebookWrapper : MonoBehaviour
 			}
 			JSONNode json = JSON.Parse(result.Text);
 			List<FacebookFriend> friends = new List<FacebookFriend>();
-			foreach (JSONNode component in json["data"].AsArray)
+			foreach (JSONNode friendJson in json["data"].AsArray)
 			{
-				FacebookFriend i = FacebookFriend.FromJson(component);
+				FacebookFriend friend = FacebookFriend.FromJson(friendJson);
 				// Marks entries from invitable_friends so callers can tell them from friends who
 				// already play.
-				i.isInvitableFriend = true;
-				friends.Add(i);
+				friend.isInvitableFriend = true;
+				friends.Add(friend);
 			}
 
 			friends.Sort(((i1, i2) => { return i1.name.CompareTo(i2.name); }));
@@ -256,9 +256,9 @@ public class FacebookWrapper : MonoBehaviour
 	public void SendFriendInviteRequest(List<FacebookFriend> friends, Action onClosed)
 	{
 		List<string> ids = new List<string>();
-		foreach (FacebookFriend i in friends)
+		foreach (FacebookFriend friend in friends)
 		{
-			ids.Add(i.id);
+			ids.Add(friend.id);
 		}
 		FB.AppRequest("Come play with me",
 						 ids.ToArray(),
@@ -413,9 +413,7 @@ public class FacebookWrapper : MonoBehaviour
 
 		string urlEncodedValue = subText.Substring(0, end);
 		// The value is unescaped once, so target_url can be searched for its own parameters.
-		string escapedValue = WWW.UnEscapeURL(urlEncodedValue);
-
-		return escapedValue;
+		return WWW.UnEscapeURL(urlEncodedValue);
 	}
 
 	private void GetDeepLinkCallback(FBResult response)
@@ -497,8 +495,7 @@ public class FacebookWrapper : MonoBehaviour
 
 		foreach (string requestId in requestIdsArray)
 		{
-			string accessTokenString = accessToken;
-			string queryPath = "/" + requestId + "?access_token=" + accessTokenString;
+			string queryPath = "/" + requestId + "?access_token=" + accessToken;
 			Debug.Log("Request Delete Query: /" + requestId);
 
 			FB.API(queryPath, Facebook.HttpMethod.DELETE, RequestDeleteCallback, null);

@@ -153,7 +153,6 @@ namespace UI.Controllers
 			NGUIButtonEventRouter router = obj.GetComponent<NGUIButtonEventRouter>();
 			router.onClickedDelegate = OnSearchClickedEvent;
 
-			FacebookFriendSearchElement searchElemElem = obj.GetComponent<FacebookFriendSearchElement>();
 			return obj;
 		}
 

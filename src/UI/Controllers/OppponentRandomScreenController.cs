@@ -87,7 +87,6 @@ namespace UI.Controllers
 				(Error e) => { //error
 					Debug.LogError("Error: " + e.message);
 
-					Vector3 startPos = lblStatusText.transform.localPosition;
 					lblStatusText.gameObject.SetActive(true);
 					lblLoadingText.gameObject.SetActive(false);
 

@@ -129,12 +129,12 @@ namespace UI.Controllers
 			obj.transform.localPosition = Vector3.zero + new Vector3(listItemsOffsetX, -offset, 0.0f);
 			obj.transform.localRotation = Quaternion.identity;
 
-			FacebookFriendSearchElement searchElemElem = obj.GetComponent<FacebookFriendSearchElement>();
-			searchElemElem.onSubmit = OnSearchClicked;
+			FacebookFriendSearchElement titleSearchElement = obj.GetComponent<FacebookFriendSearchElement>();
+			titleSearchElement.onSubmit = OnSearchClicked;
 			return obj;
 		}
 
-		void UpdateFriendsInvitable2(int maxAmount) {
+		void UpdateFriendsInvitable(int maxAmount) {
 			UpdateFriendsInvitableList(maxAmount, friendsInvitable);
 		}
 
@@ -203,7 +203,6 @@ namespace UI.Controllers
 
 		//Invoked from the facebook friend element when the challenge starts
 		public static void OnFacebookChallengeStart(FacebookFriend friend) {
-			SearchOtherFriendsController opc = instance;
 			// Unlike the playing-friends screen, this has no guard against a running request, and
 			// errors are only logged.
 			DoStartNewGame(friend.id,

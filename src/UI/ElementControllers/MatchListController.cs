@@ -314,7 +314,7 @@ namespace UI.ElementControllers
 				}
 				if (OnWantToFillListWithItems != null)
 				{
-					var shouldFillListWithItems = OnWantToFillListWithItems(numberOfTimesWeUpdated == 1, challList.Count);
+					OnWantToFillListWithItems(numberOfTimesWeUpdated == 1, challList.Count);
 				}
 			}
 		}
@@ -488,11 +488,11 @@ namespace UI.ElementControllers
 			go.transform.localPosition = new Vector3(0, yPos, 0);
 			go.transform.localScale = Vector3.one;
 			
-			var matchList = go.GetComponent<MatchListElement>();
-			matchList.UpdateDataBasedOnChallenge(ch);
-			matchList.SetAsMiddle();
+			var element = go.GetComponent<MatchListElement>();
+			element.UpdateDataBasedOnChallenge(ch);
+			element.SetAsMiddle();
 			
-			return matchList;
+			return element;
 		}
 	}
 }
