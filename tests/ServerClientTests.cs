@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using Image = TelleTor.GameServer.Models.Image;
 
-/// <summary>Job 16: GameServerAPI's calls that the screens do not make, run on the start's scene against the server stand-in.</summary>
+/// <summary>GameServerAPI's calls that the screens do not make, run on the start's scene against the server stand-in.</summary>
 public class ServerClientTests : GameTest
 {
 	// Starts the phone and waits for its account; returns its user id.

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-public class JobsSettingsTests : GameTest
+public class SettingsTests : GameTest
 {
 	// Starts the phone and opens the settings on its home screen.
 	string Settings(string phone)

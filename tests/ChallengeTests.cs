@@ -8,8 +8,8 @@ using UI.ElementControllers;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7, 8, 9 and 14: two phones, each its own folder, playing a challenge in turn.</summary>
-public class JobsGameTests : GameTest
+/// <summary>Two phones, each its own folder, playing a challenge in turn.</summary>
+public class ChallengeTests : GameTest
 {
 	/// <summary>A new phone up to its settled home screen; returns its user name ("playerN" for "Player N").</summary>
 	new string NewPhone(string phone)
@@ -147,7 +147,7 @@ public class JobsGameTests : GameTest
 			GameTurnAnswerCollection.FromJSONString(turn.TurnData).Select(a => a.rightAnswer + " " + a.timedOut));
 	}
 
-	// Also issue 5: both phones play all six rounds in turn, see the same questions and years, and the
+	// Both phones play all six rounds in turn, see the same questions and years, and the
 	// challenge ends Completed.
 	[Fact]
 	public void TwoPlayersFinishAChallengeThenTheWinnerSeesTheScoreOnceAndARematchFollows()

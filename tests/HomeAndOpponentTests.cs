@@ -3,8 +3,8 @@ using TelleTor.GameServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2-4: refreshing the home list, a new game with a random opponent, a new game by user name.</summary>
-public class JobsHomeAndOpponentTests : GameTest
+/// <summary>Refreshing the home list, a new game with a random opponent, a new game by user name.</summary>
+public class HomeAndOpponentTests : GameTest
 {
 	string Rival()
 	{

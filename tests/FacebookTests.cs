@@ -6,8 +6,8 @@ using TelleTor.GameServer;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 5, 6, 13 and 15: the Facebook parts, with this phone's Facebook account in a graph file.</summary>
-public class JobsFacebookTests : GameTest
+/// <summary>The Facebook parts, with this phone's Facebook account in a graph file.</summary>
+public class FacebookTests : GameTest
 {
 	const string Alice = "{\"id\": \"1001\", \"name\": \"Alice Anders\"}";
 	const string Bob = "{\"id\": \"1002\", \"name\": \"Bob Berg\"}";
@@ -178,7 +178,7 @@ public class FacebookWrapperTests : IDisposable
 	public void DeepLinkDeletesTheRequestIdsInItsTargetUrl(string link, string requests, string after)
 	{
 		string[] ids = requests.Split(' ');
-		JobsFacebookTests.Graph(folder, "{\"id\": \"9\", \"name\": \"N\"}", "\"deep_link\": \"" + link + "\", \"requests\": [\"" + string.Join("\", \"", ids) + "\"]");
+		FacebookTests.Graph(folder, "{\"id\": \"9\", \"name\": \"N\"}", "\"deep_link\": \"" + link + "\", \"requests\": [\"" + string.Join("\", \"", ids) + "\"]");
 		FB.Login("", null);
 		new GameObject("fb").AddComponent<FacebookWrapper>().InitFacebook();
 		Assert.Equal(after, string.Join(" ", ids.Select(Delete)));
